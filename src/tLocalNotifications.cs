@@ -57,6 +57,14 @@ public class tLocalNotifications : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The game is running again, so the reminders scheduled when it paused are dropped.
+    /// </summary>
+    public void StartNotifications()
+    {
+        CancelAllNotifications();
+    }
+
     public void CancelAllNotifications()
     {
         tLog.Log((tLog.eType)4, "Cancel Scheduled Notifications");

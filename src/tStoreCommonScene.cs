@@ -172,7 +172,7 @@ public class tStoreCommonScene : MonoBehaviour
 
 			tIAPManager.Get().InitializeBilling();
 
-			tNotifications.Get().StartNotifications();
+			tLocalNotifications.Get().StartNotifications();
 
 			m_bReady = true;
 		}

@@ -163,7 +163,7 @@ public class tTopPanel : MonoBehaviour
 			break;
 			
 		case eState.Leaderboard:
-			if( tPlayer.Get().GetLoginMethod() == ePlayerLoginMethod.Custom )
+			if( tPlayer.Get().GetLoginMethod() == tSocialManager.eSocialNetwork.Custom )
 			{
 				tLeaderboardDialog.Get().Open();
 			}

@@ -1,0 +1,208 @@
+// The host: Unity's part for the game. It builds the scenes as code (Scenes.cs), loads the first one,
+// runs frames at a fixed rate and turns typed commands into input, pause and GUI events.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using UnityEngine;
+
+namespace Host
+{
+	public class GameHost
+	{
+		public const float FrameTime = 1.0f / 30.0f;
+
+		/// <summary>One thing on screen: a text, or an object that can be tapped.</summary>
+		public class Item
+		{
+			public int Number;
+			public GameObject Object;
+			public string Text;
+			public bool Tappable;
+			public string Materials = string.Empty;
+			public string Pictures = string.Empty;
+			public Vector3 ScreenPos;
+
+			public override string ToString()
+			{
+				if (!Tappable)
+				{
+					return string.Format("{0,3} text   \"{1}\"", Number, Text.Replace("\n", "\\n"));
+				}
+				string detail = string.Empty;
+				if (Materials.Length > 0)
+				{
+					detail += " material " + Materials;
+				}
+				if (Pictures.Length > 0)
+				{
+					detail += " picture " + Pictures;
+				}
+				return string.Format("{0,3} tap    {1}{2}", Number, Object.name, detail);
+			}
+		}
+
+		List<Item> m_shown = new List<Item>();
+
+		/// <summary>Starts the game afresh: an empty world, the scenes registered, the first scene loaded.</summary>
+		public GameHost(string firstScene = "Splash", int randomSeed = 1)
+		{
+			Engine.Reset(randomSeed);
+			Scenes.Register();
+			Engine.LoadFirstScene(firstScene);
+		}
+
+		public bool Quit
+		{
+			get { return Engine.QuitRequested; }
+		}
+
+		public void Frame()
+		{
+			Engine.RunFrame(FrameTime);
+		}
+
+		public void Wait(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+			for (int i = 0; i < frames && !Quit; i++)
+			{
+				Frame();
+			}
+		}
+
+		/// <summary>What is on screen now, top to bottom: texts and tappable objects, numbered.</summary>
+		public List<Item> Show()
+		{
+			List<Item> items = new List<Item>();
+			Camera cam = Camera.main;
+			if (cam != null)
+			{
+				foreach (GameObject go in Engine.Objects)
+				{
+					if (!go.activeInHierarchy)
+					{
+						continue;
+					}
+					Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
+					if (screen.x < 0 || screen.x > UnityEngine.Screen.width || screen.y < 0 || screen.y > UnityEngine.Screen.height)
+					{
+						continue;
+					}
+					TextMesh text = go.GetComponent<TextMesh>();
+					Renderer r = go.GetComponent<Renderer>();
+					if (text != null && !string.IsNullOrEmpty(text.text) && (r == null || r.enabled))
+					{
+						items.Add(new Item { Object = go, Text = text.text, ScreenPos = screen });
+					}
+					BoxCollider box = go.GetComponent<BoxCollider>();
+					if (box != null && box.enabled && go.GetComponent<tButton>() != null)
+					{
+						Item item = new Item { Object = go, Tappable = true, ScreenPos = screen };
+						Describe(go, item, true);
+						items.Add(item);
+					}
+				}
+			}
+			items.Sort((a, b) =>
+			{
+				int rowA = (int)Math.Round(a.ScreenPos.y / 8.0f);
+				int rowB = (int)Math.Round(b.ScreenPos.y / 8.0f);
+				return rowA != rowB ? rowB.CompareTo(rowA) : a.ScreenPos.x.CompareTo(b.ScreenPos.x);
+			});
+			for (int i = 0; i < items.Count; i++)
+			{
+				items[i].Number = i + 1;
+			}
+			m_shown = items;
+			return items;
+		}
+
+		// The materials and pictures drawn by an object and its children that are not buttons themselves.
+		static void Describe(GameObject go, Item item, bool root)
+		{
+			if (!go.activeInHierarchy || (!root && go.GetComponent<tButton>() != null))
+			{
+				return;
+			}
+			Renderer r = go.GetComponent<Renderer>();
+			if (r != null && r.enabled && r.sharedMaterial != null && go.GetComponent<TextMesh>() == null)
+			{
+				Material m = r.sharedMaterial;
+				item.Materials += (item.Materials.Length > 0 ? "," : string.Empty) + m.name.Replace(" (Instance)", string.Empty);
+				Texture2D tex = m.mainTexture as Texture2D;
+				if (tex != null && tex.GetRawTextureData().Length > 0)
+				{
+					item.Pictures += (item.Pictures.Length > 0 ? "," : string.Empty) + Hash(tex.GetRawTextureData());
+				}
+			}
+			for (int i = 0; i < go.transform.childCount; i++)
+			{
+				Describe(go.transform.GetChild(i).gameObject, item, false);
+			}
+		}
+
+		public static string Hash(byte[] data)
+		{
+			return Convert.ToHexString(SHA1.HashData(data)).Substring(0, 6).ToLowerInvariant();
+		}
+
+		Item Find(int number)
+		{
+			if (number < 1 || number > m_shown.Count || !m_shown[number - 1].Tappable)
+			{
+				throw new ArgumentException("No tappable object " + number + " in the last 'show'.");
+			}
+			return m_shown[number - 1];
+		}
+
+		/// <summary>A tap: the pointer goes down on the object for two frames, then up.</summary>
+		public void Tap(int number)
+		{
+			Press(Find(number), 2);
+		}
+
+		/// <summary>A long press: the pointer is held on the object for 1.2 seconds.</summary>
+		public void Hold(int number)
+		{
+			Press(Find(number), (int)(1.2f / FrameTime));
+		}
+
+		void Press(Item item, int frames)
+		{
+			Vector3 pos = Camera.main.WorldToScreenPoint(item.Object.transform.position);
+			pos.z = 0;
+			for (int i = 0; i < frames; i++)
+			{
+				Input.SetPointer(true, pos);
+				Frame();
+			}
+			Input.SetPointer(false, pos);
+			Frame();
+		}
+
+		public void Back()
+		{
+			Input.PressKey(KeyCode.Escape);
+			Frame();
+		}
+
+		public void Pause()
+		{
+			Engine.ApplicationPause(true);
+			Frame();
+		}
+
+		public void Resume()
+		{
+			Engine.ApplicationPause(false);
+			Frame();
+		}
+
+		/// <summary>Clicks an immediate-mode GUI button by its label.</summary>
+		public void Gui(string label)
+		{
+			Engine.ClickGui(label);
+			Frame();
+		}
+	}
+}

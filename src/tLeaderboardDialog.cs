@@ -1,0 +1,12 @@
+// NOT DONE YET: a declaration with only the members the game calls, so that the build is green; the
+// social log-in issue (#7) makes it real.
+using UnityEngine;
+
+public class tLeaderboardDialog : MonoBehaviour
+{
+	public Material[] m_fontMaterials;
+	private static tLeaderboardDialog s_instance = null;
+	public static tLeaderboardDialog Get() { return s_instance; }
+	void Awake() { s_instance = this; }
+	public void Open() { }
+}

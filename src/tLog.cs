@@ -9,9 +9,9 @@ public class tLog
 	{
 		Default,
 		Info,
-		Status,
 		Error,
 		ERROR,
+		Status,
 		Hud,
 		Flurry,
 		Parse,

@@ -56,9 +56,11 @@ namespace Host
 			get { return Engine.QuitRequested; }
 		}
 
+		/// <summary>One frame; a millisecond of real time passes too, for the work done in the background.</summary>
 		public void Frame()
 		{
 			Engine.RunFrame(FrameTime);
+			System.Threading.Thread.Sleep(1);
 		}
 
 		public void Wait(float seconds)
@@ -158,18 +160,28 @@ namespace Host
 		/// <summary>A tap: the pointer goes down on the object for two frames, then up.</summary>
 		public void Tap(int number)
 		{
-			Press(Find(number), 2);
+			Tap(Find(number).Object);
+		}
+
+		public void Tap(GameObject target)
+		{
+			Press(target, 2);
 		}
 
 		/// <summary>A long press: the pointer is held on the object for 1.2 seconds.</summary>
 		public void Hold(int number)
 		{
-			Press(Find(number), (int)(1.2f / FrameTime));
+			Hold(Find(number).Object);
 		}
 
-		void Press(Item item, int frames)
+		public void Hold(GameObject target)
 		{
-			Vector3 pos = Camera.main.WorldToScreenPoint(item.Object.transform.position);
+			Press(target, (int)(1.2f / FrameTime));
+		}
+
+		void Press(GameObject target, int frames)
+		{
+			Vector3 pos = Camera.main.WorldToScreenPoint(target.transform.position);
 			pos.z = 0;
 			for (int i = 0; i < frames; i++)
 			{

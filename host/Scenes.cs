@@ -280,7 +280,8 @@ namespace Host
 			Obj("AdManager", t, 0, 0).AddComponent<tAdManager>();
 			Obj("Flurry", t, 0, 0).AddComponent<tFlurry>();
 			Obj("LocalNotifications", t, 0, 0).AddComponent<tLocalNotifications>();
-			Obj("DebugMenu", t, 0, 0).AddComponent<tDebugMenu>();
+			// A development build: the debug menu is on the screen.
+			Obj("DebugMenu", t, 0, 0).AddComponent<tDebugMenu>().m_bShowMenu = true;
 
 			// The plug-ins' own objects keep themselves alive across scene loads.
 			Obj("NativeNotificationListener", null, 0, 0).AddComponent<NativeNotificationListener>();
@@ -429,9 +430,9 @@ namespace Host
 			Obj("PackCompleteSequence", t, 0, 0, -6.0f).AddComponent<tPackCompleteSequence>().m_coinPrefab = screen.m_coinPrefab;
 			Obj("ImageCache", t, 0, 0).AddComponent<tImageCache>();
 			Obj("LevelManager", t, 0, 0).AddComponent<tLevelManager>();
-			Obj("FruitNinja", t, 0, 0, -8.0f).AddComponent<tFruitNinja>();
-			Obj("DifficultySelect", t, 0, 0, -6.0f).AddComponent<tDifficultySelect>();
-			Obj("GameMessage", t, 0, 0, -12.0f).AddComponent<tGameMessage>();
+			Obj("FruitNinja", t, 0, 0).AddComponent<tFruitNinja>();
+			DifficultySelect(t);
+			GameMessage(t);
 
 			screen.m_debugButtons = Obj("DebugButtons", t, 0, -6.6f, -2.0f);
 			Button("ButtonLevelLeft", screen.m_debugButtons.transform, -4.8f, 0, 0, 1.2f, 1.0f, "DebugButton", "DebugLevelDown");
@@ -498,6 +499,43 @@ namespace Host
 			{
 				tutorial.m_tutorialTexts[i] = Text("Text" + i, t, 0, y[i], -0.3f, "Tutorial" + i, 0.4f, 10.0f);
 			}
+		}
+
+		static void DifficultySelect(Transform parent)
+		{
+			GameObject go = Obj("DifficultySelect", parent, 0, 0, -6.0f);
+			tDifficultySelect select = go.AddComponent<tDifficultySelect>();
+			select.m_title = Text("Title", go.transform, 0, 6.6f, 0, "ChooseDifficulty", 0.5f).gameObject;
+			select.m_sizeButtons = new tSizeButton[4];
+			for (int i = 0; i < 4; i++)
+			{
+				tButton button = Button("SizeButton" + i, go.transform, 0, 4.2f - 2.8f * i, 0, 7.0f, 2.2f, "Difficulty" + i);
+				tSizeButton size = button.gameObject.AddComponent<tSizeButton>();
+				size.m_difficultyText = Text("Difficulty", button.transform, -1.0f, 0, -0.1f, null, 0.5f);
+				Quad("Coin", button.transform, 1.9f, 0, -0.1f, 0.7f, 0.7f, "Coin");
+				size.m_amountText = Text("Amount", button.transform, 2.7f, 0, -0.1f, null, 0.45f);
+				select.m_sizeButtons[i] = size;
+			}
+		}
+
+		static void GameMessage(Transform parent)
+		{
+			GameObject go = Obj("GameMessage", parent, 0, 0, -12.0f);
+			tGameMessage message = go.AddComponent<tGameMessage>();
+			Transform t = go.transform;
+			Quad("Panel", t, 0, 0, 0.1f, 9.0f, 8.0f, "Dialog");
+			Button("ButtonClose", t, 3.9f, 3.4f, -0.1f, 1.0f, 1.0f, "CloseIcon");
+			message.m_title = Text("Title", t, 0, 2.8f, 0, null, 0.45f, 7.0f);
+			message.m_message = Text("Message", t, 0, 1.4f, 0, null, 0.35f, 8.0f);
+			message.m_coinSet = Obj("CoinSet", t, 0, 0.2f);
+			Quad("Coin", message.m_coinSet.transform, -0.6f, 0, 0, 0.7f, 0.7f, "Coin");
+			message.m_coinsText = Text("Coins", message.m_coinSet.transform, 0.4f, 0, 0, null, 0.45f);
+			message.m_leftButton = Button("ButtonLeft", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton", "OK");
+			message.m_yesButton = Button("ButtonYes", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton", "OK");
+			message.m_showAgainSet = Obj("ShowAgainSet", t, 0, -3.0f, -0.1f);
+			Button("ButtonShowAgain", message.m_showAgainSet.transform, -3.0f, 0, 0, 0.8f, 0.8f, "TickBox");
+			message.m_tick = Quad("Tick", message.m_showAgainSet.transform, -3.0f, 0, -0.1f, 0.6f, 0.6f, "Tick");
+			Text("ShowAgainText", message.m_showAgainSet.transform, 0.5f, 0, 0, "ShowAgain", 0.35f);
 		}
 
 		static tCoin CoinPrefab()

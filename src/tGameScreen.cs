@@ -51,6 +51,8 @@ public class tGameScreen : MonoBehaviour
 	
 	public void RestartPuzzle()
 	{
+		// The level is dealt again rather than rebuilt from the saved puzzle.
+		tPlayerGame.Get().GetCurrentPackState().PuzzleInPlay(false);
 		m_state.SetMain((int)eState.SetupPuzzle);
 	}
 

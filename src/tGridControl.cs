@@ -106,6 +106,7 @@ public class tGridControl : MonoBehaviour
                 // then advances so they are not repeated every frame.
                 if (m_state.GetSub() == 0)
                 {
+                    m_state.IncSub();
                     ShowBlockedTiles();
 
                     // Exactly four tiles left right after a match triggers the rating prompt once
@@ -131,9 +132,13 @@ public class tGridControl : MonoBehaviour
                         if (!bMoveFound)
                         {
                             tTutorial.Get().NoMoreMoves();
+                            // The restart prompt, unless the tutorial is showing the hint buttons.
+                            if (tPlayerGame.Get().GetTutorialStage() != (int)tTutorial.eStage.NoMoreMoves)
+                            {
+                                m_state.SetMain((int)eState.NoMoreMoves);
+                            }
                         }
                     }
-                    m_state.IncSub();
                 }
 
                 if (m_bPlayDealSFX && m_bPlayDealSFXAllowed)

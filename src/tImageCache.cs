@@ -21,6 +21,7 @@ public class tImageCache : MonoBehaviour
     Texture2D[] m_textures = new Texture2D[100];
     bool[] m_bPicRequired = new bool[100];
     tState m_state = new tState();
+    tImageLoaderTask m_loader;
     private static tImageCache s_instance = null;
 
     public Texture2D GetImage(int pic)
@@ -64,8 +65,18 @@ public class tImageCache : MonoBehaviour
                 {
                     case 0:
                         tPackZip pz = tPackManager.Get().GetPackZip();
-                        // Waits here, retrying each frame, until the pack zip is available.
+                        // Waits here, retrying each frame, until the pack zip is available. Its
+                        // pictures are then read in the background.
                         if (pz != null)
+                        {
+                            m_loader = new tImageLoaderTask();
+                            m_loader.Start(pz, 0);
+                            m_state.IncSub();
+                        }
+                        break;
+
+                    case 1:
+                        if (m_loader.IsDone)
                         {
                             for (int i = 0; i < 100; i++)
                             {
@@ -73,13 +84,13 @@ public class tImageCache : MonoBehaviour
                                 {
                                     if (m_textures[i] == null)
                                     {
-                                        m_textures[i] = pz.GetWordImage(i);
+                                        m_textures[i] = LoadedPicture(i);
                                     }
                                     // A missing word image falls back to image 0 so required slots
                                     // are never left empty.
                                     if (m_textures[i] == null)
                                     {
-                                        m_textures[i] = pz.GetWordImage(0);
+                                        m_textures[i] = LoadedPicture(0);
                                     }
                                 }
                                 else
@@ -97,6 +108,18 @@ public class tImageCache : MonoBehaviour
                 }
                 break;
         }
+    }
+
+    Texture2D LoadedPicture(int pic)
+    {
+        byte[] data = m_loader.m_pics[pic];
+        if (data == null)
+        {
+            return null;
+        }
+        Texture2D tex = tUtils.NewTexture();
+        tex.LoadImage(data);
+        return tex;
     }
 
     public void Init(int packID, int picNum, int numPics)

@@ -12,6 +12,7 @@ public class Rules
 	{
 		Engine.Reset(1);
 		Engine.LogWriter = null;
+		StandIn.Settings.DeviceLanguage = "English";
 		Engine.RegisterScene("Rules", () =>
 		{
 			tLocalization loc = new GameObject("Localization").AddComponent<tLocalization>();

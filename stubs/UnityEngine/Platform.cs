@@ -166,6 +166,19 @@ namespace UnityEngine
 			s_keysHeld.Add(key);
 		}
 
+		/// <summary>Host: a key is held down (or let go) from the next frame on.</summary>
+		public static void SetKey(KeyCode key, bool held)
+		{
+			if (held)
+			{
+				s_keysHeld.Add(key);
+			}
+			else
+			{
+				s_keysHeld.Remove(key);
+			}
+		}
+
 		internal static void EndFrame()
 		{
 			foreach (KeyCode key in s_keysDown)

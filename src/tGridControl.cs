@@ -368,6 +368,9 @@ public class tGridControl : MonoBehaviour
                                 tGameScreen.Get().m_bHandleBackButton = true;
                                 tGameMessage.Get().Close();
                                 m_state.SetMain((int)eState.Playing);
+                                // Play goes on without checking for moves again until the next move,
+                                // so a closed prompt does not open again at once.
+                                m_state.IncSub();
 
                                 // The result is read after Close, which relies on Close leaving
                                 // the stored result in place.

@@ -286,6 +286,12 @@ public class tPackManager : MonoBehaviour
     {        
         tLog.Log(tLog.eType.Mine, "HandleStoreResults");
 
+        // A query that failed (no connection) keeps the catalogue as it is.
+        if (m_parseStoreResults == null)
+        {
+            return;
+        }
+
         bool bValid = true;
 
         m_itemsTimeStamp = tPlayer.Get().GetStoreItemsTimeStamp();

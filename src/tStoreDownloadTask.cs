@@ -61,7 +61,7 @@ public class tStoreDownloadTask
 	                                            .WhereExists("packfile")
 	                                            .OrderBy("packId")
 	              select storeItem;
-	  query.FindAsync().ContinueWith(t => { m_results = t.Result; bFinished = true; return; });
+	  query.FindAsync().ContinueWith(t => { m_results = (t.IsFaulted || t.IsCanceled) ? null : t.Result; bFinished = true; return; });
 
 	  // Keep the worker thread busy until the Parse continuation sets bFinished, so IsDone only
 	  // turns true after m_results is set.

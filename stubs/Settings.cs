@@ -9,7 +9,8 @@ namespace StandIn
 	{
 		/// <summary>Application.persistentDataPath (GAME_DATA_DIR).</summary>
 		public static string PersistentDataPath;
-		/// <summary>The folder the Parse stand-in keeps its classes, config and files in (PARSE_DATA_DIR).</summary>
+		/// <summary>The folder the Parse stand-in keeps its classes, config and files in (PARSE_DATA_DIR);
+		/// none means the server cannot be reached (every call fails, as offline).</summary>
 		public static string ParseDataPath;
 		/// <summary>The local player every sign-in stand-in signs in (SOCIAL_PLAYER_ID, SOCIAL_PLAYER_NAME); empty fails.</summary>
 		public static string SocialPlayerId;
@@ -28,7 +29,7 @@ namespace StandIn
 		{
 			string run = Path.Combine(Directory.GetCurrentDirectory(), "run");
 			PersistentDataPath = Read("GAME_DATA_DIR", Path.Combine(run, "data"));
-			ParseDataPath = Read("PARSE_DATA_DIR", Path.Combine(run, "parse"));
+			ParseDataPath = Read("PARSE_DATA_DIR", null);
 			SocialPlayerId = Read("SOCIAL_PLAYER_ID", string.Empty);
 			SocialPlayerName = Read("SOCIAL_PLAYER_NAME", string.Empty);
 			DeviceLanguage = Read("DEVICE_LANGUAGE", "English");

@@ -18,12 +18,20 @@ public class Play : IDisposable
 	public Play(string language = "English", string player = "")
 	{
 		StandIn.Settings.PersistentDataPath = Path.Combine(Folder, "data");
-		StandIn.Settings.ParseDataPath = Path.Combine(Folder, "parse");
+		StandIn.Settings.ParseDataPath = null;
 		StandIn.Settings.SocialPlayerId = player;
 		StandIn.Settings.SocialPlayerName = player.Length > 0 ? "Player " + player : string.Empty;
 		StandIn.Settings.DeviceLanguage = language;
 		StandIn.Settings.DeviceId = "device-test";
-		Engine.LogWriter = null;
+		Engine.LogWriter = System.Environment.GetEnvironmentVariable("TEST_LOG") == null ? null : System.Console.Out;
+	}
+
+	/// <summary>The Parse stand-in's folder for this test: the server is reachable from now on.</summary>
+	public string Parse()
+	{
+		StandIn.Settings.ParseDataPath = Path.Combine(Folder, "parse");
+		Directory.CreateDirectory(StandIn.Settings.ParseDataPath);
+		return StandIn.Settings.ParseDataPath;
 	}
 
 	/// <summary>Starts (or quits and starts again) from the splash screen.</summary>
@@ -74,6 +82,12 @@ public class Play : IDisposable
 	public List<string> Texts()
 	{
 		return Screen().Where(i => !i.Tappable).Select(i => i.Text).ToList();
+	}
+
+	/// <summary>Whether a text on screen reads so (wrapped lines joined).</summary>
+	public bool Shows(string text)
+	{
+		return Texts().Any(t => t.Replace("\n", " ") == text);
 	}
 
 	public List<GameHost.Item> Tappable(string name)
@@ -130,11 +144,48 @@ public class Play : IDisposable
 	public void WaitForPuzzle()
 	{
 		WaitFor(() => tGameScreen.Get() != null && tGameScreen.Get().PuzzleActive() && tGridControl.Get().InputEnabled());
-		Wait(2.0f);
+		WaitFor(() =>
+		{
+			List<GameHost.Item> tiles = Tiles();
+			return tiles.Count == tGridControl.Get().GetNumActiveTiles() && tiles.All(t => !t.Object.GetComponent<tTileObj>().Busy());
+		});
 	}
 
 	public int Coins
 	{
 		get { return tPlayer.Get().GetCoins(); }
+	}
+}
+
+/// <summary>Steps of play that several tests share.</summary>
+public static class Steps
+{
+	/// <summary>From the store, opens an owned pack and chooses a difficulty; the puzzle is dealt.</summary>
+	public static void OpenPack(this Play play, int packID, int difficulty)
+	{
+		play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
+		play.Wait(1.0f);
+		play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == packID).Object);
+		play.ChooseDifficulty(difficulty);
+	}
+
+	public static void ChooseDifficulty(this Play play, int difficulty)
+	{
+		play.WaitFor(() => play.Tappable("ButtonSize").Count == 4);
+		play.Wait(1.0f);
+		play.Tap(play.Tappable("ButtonSize")[difficulty].Object);
+		play.WaitForPuzzle();
+	}
+
+	/// <summary>Matches a free pair by tapping both tiles and waits for the pair to go.</summary>
+	public static void MatchPair(this Play play)
+	{
+		GameObject[] pair = play.FreePair();
+		Assert.NotNull(pair);
+		int before = play.Tiles().Count;
+		play.Tap(pair[0]);
+		play.Tap(pair[1]);
+		play.WaitFor(() => play.Tiles().Count == before - 2 && !tFruitNinja.Get().Busy());
+		play.Wait(1.5f);
 	}
 }

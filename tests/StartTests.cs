@@ -20,7 +20,7 @@ public class StartTests
 			Assert.Equal(6, play.Tiles().Count);
 			Assert.Equal(2, play.Tiles().Count(Play.Free));
 			Assert.False(tDifficultySelect.Get().Finished());
-			play.WaitFor(() => play.Texts().Contains("Tap two free tiles with the same picture."));
+			play.WaitFor(() => play.Shows("Tap two free tiles with the same picture."));
 		}
 	}
 

@@ -25,7 +25,7 @@ namespace Parse
 				string folder = StandIn.Settings.ParseDataPath;
 				if (string.IsNullOrEmpty(folder))
 				{
-					throw new InvalidOperationException("StandIn.Settings.ParseDataPath is not set");
+					throw new InvalidOperationException("The Parse server cannot be reached (no PARSE_DATA_DIR is set)");
 				}
 				return Path.GetFullPath(folder);
 			}

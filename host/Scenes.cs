@@ -53,6 +53,14 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>A dialog's panel: it also takes the taps that would reach what lies behind it.</summary>
+		static GameObject Panel(string name, Transform parent, float x, float y, float z, float w, float h, string material)
+		{
+			GameObject go = Quad(name, parent, x, y, z, w, h, material);
+			go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.01f);
+			return go;
+		}
+
 		/// <summary>A text; with an ID it is a fixed text taken from the localization CSV.</summary>
 		static tWideText Text(string name, Transform parent, float x, float y, float z, string id = null, float size = 0.4f, float wrap = 0.0f)
 		{
@@ -171,7 +179,7 @@ namespace Host
 
 			TopPanel(root.transform);
 			MessageBox(root.transform);
-			Obj("IAPDialog", root.transform, 0, 0, -12.0f).AddComponent<tIAPDialog>();
+			IAPDialog(root.transform);
 			Obj("SettingsDialog", root.transform, 0, 0, -12.0f).AddComponent<tSettingsDialog>();
 			Obj("LeaderboardDialog", root.transform, 0, 0, -12.0f).AddComponent<tLeaderboardDialog>();
 			Obj("LeaderboardManager", root.transform, 0, 0).AddComponent<tLeaderboardManager>();
@@ -211,13 +219,42 @@ namespace Host
 			panel.m_rightLimit = Obj("RightLimit", panel.m_gameSet.transform, 2.6f, 0);
 		}
 
+		static void IAPDialog(Transform parent)
+		{
+			GameObject go = Obj("IAPDialog", parent, 0, 0, -12.0f);
+			tIAPDialog dialog = go.AddComponent<tIAPDialog>();
+			Transform t = go.transform;
+			Panel("Panel", t, 0, 0, 0.1f, 10.0f, 15.0f, "Dialog");
+			Text("Title", t, 0, 6.6f, 0, "IAPTitle", 0.5f);
+			Button("ButtonClose", t, 4.4f, 6.6f, -0.1f, 1.0f, 1.0f, "CloseIcon");
+			dialog.m_noSkusText = Text("NoSkus", t, 0, 2.0f, 0, "IAPNone", 0.35f, 8.0f).gameObject;
+			dialog.m_restoreButton = Button("ButtonRestore", t, 0, -6.4f, -0.1f, 4.0f, 1.0f, "DialogButton", "Restore").gameObject;
+			dialog.m_panelRoot = Obj("Panels", t, 0, 4.6f, -0.1f);
+			dialog.m_panelPrefab = Engine.Prefab(() =>
+			{
+				GameObject p = Obj("IAPPanel", null, 0, 0);
+				tIAPPanel panel = p.AddComponent<tIAPPanel>();
+				panel.m_standardBG = Quad("StandardBG", p.transform, 0, 0, 0.05f, 9.0f, 2.2f, "IAPPanel");
+				panel.m_valueBG = Quad("ValueBG", p.transform, 0, 0, 0.04f, 9.0f, 2.2f, "IAPPanelValue");
+				panel.m_coinCircle = Quad("CoinCircle", p.transform, -3.8f, 0, 0, 1.0f, 1.0f, "Coin");
+				panel.m_coinsText = Text("Coins", p.transform, -3.8f, 0, -0.1f, null, 0.3f);
+				panel.m_titleText = Text("Title", p.transform, -2.8f, 0.3f, 0, null, 0.4f);
+				panel.m_titleText.GetComponent<TextMesh>().anchor = TextAnchor.MiddleLeft;
+				panel.m_descriptionText = Text("Description", p.transform, 0, 0.3f, 0, "IAPBestValue", 0.3f);
+				panel.m_mostPopText = Text("MostPopular", p.transform, -1.0f, -0.5f, 0, null, 0.25f);
+				panel.m_buyButton = Button("BuyButton", p.transform, 3.2f, 0, -0.1f, 2.2f, 1.4f, "DialogButton", "Buy");
+				panel.m_priceText = Text("Price", panel.m_buyButton.transform, 0, -0.45f, -0.1f, null, 0.25f);
+				return panel;
+			});
+		}
+
 		static void MessageBox(Transform parent)
 		{
 			GameObject boxObj = Obj("MessageBox", parent, 0, 0, 0);
 			tMessageBox box = boxObj.AddComponent<tMessageBox>();
 			boxObj.AddComponent<Animator>();
 			Transform t = boxObj.transform;
-			Quad("Panel", t, 0, 0, -14.0f, 9.0f, 8.0f, "Dialog");
+			Panel("Panel", t, 0, 0, -14.0f, 9.0f, 8.0f, "Dialog");
 			box.m_title = Text("Title", t, 0, 2.8f, -15.0f, null, 0.5f);
 			box.m_description = Text("Description", t, 0, 0.6f, -15.0f, null, 0.35f, 8.0f);
 			box.m_buttons = new tButton[]
@@ -374,7 +411,7 @@ namespace Host
 			go.AddComponent<Animator>();
 			tPreviewDialog dialog = go.AddComponent<tPreviewDialog>();
 			Transform t = go.transform;
-			Quad("Panel", t, 0, 0, -5.0f, 10.0f, 14.0f, "PreviewPanel");
+			Panel("Panel", t, 0, 0, -5.0f, 10.0f, 14.0f, "PreviewPanel");
 			Quad("TopBar", t, 0, 6.2f, -5.1f, 10.0f, 1.4f, "PreviewTopBar");
 			Button("ButtonClose", t, 4.3f, 6.2f, -5.3f, 1.0f, 1.0f, "CloseIcon");
 			dialog.m_packNameObj = Text("PackName", t, -0.5f, 6.2f, -5.2f, null, 0.45f);
@@ -523,15 +560,17 @@ namespace Host
 			GameObject go = Obj("GameMessage", parent, 0, 0, -12.0f);
 			tGameMessage message = go.AddComponent<tGameMessage>();
 			Transform t = go.transform;
-			Quad("Panel", t, 0, 0, 0.1f, 9.0f, 8.0f, "Dialog");
+			Panel("Panel", t, 0, 0, 0.1f, 9.0f, 8.0f, "Dialog");
 			Button("ButtonClose", t, 3.9f, 3.4f, -0.1f, 1.0f, 1.0f, "CloseIcon");
 			message.m_title = Text("Title", t, 0, 2.8f, 0, null, 0.45f, 7.0f);
 			message.m_message = Text("Message", t, 0, 1.4f, 0, null, 0.35f, 8.0f);
 			message.m_coinSet = Obj("CoinSet", t, 0, 0.2f);
 			Quad("Coin", message.m_coinSet.transform, -0.6f, 0, 0, 0.7f, 0.7f, "Coin");
 			message.m_coinsText = Text("Coins", message.m_coinSet.transform, 0.4f, 0, 0, null, 0.45f);
-			message.m_leftButton = Button("ButtonLeft", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton", "OK");
-			message.m_yesButton = Button("ButtonYes", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton", "OK");
+			message.m_leftButton = Button("ButtonLeft", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton");
+			message.m_leftButton.m_textMesh = Text("Label", message.m_leftButton.transform, 0, 0, -0.05f, null, 0.35f);
+			message.m_yesButton = Button("ButtonYes", t, 0, -1.4f, -0.1f, 4.0f, 1.3f, "DialogButton");
+			message.m_yesButton.m_textMesh = Text("Label", message.m_yesButton.transform, 0, 0, -0.05f, null, 0.35f);
 			message.m_showAgainSet = Obj("ShowAgainSet", t, 0, -3.0f, -0.1f);
 			Button("ButtonShowAgain", message.m_showAgainSet.transform, -3.0f, 0, 0, 0.8f, 0.8f, "TickBox");
 			message.m_tick = Quad("Tick", message.m_showAgainSet.transform, -3.0f, 0, -0.1f, 0.6f, 0.6f, "Tick");

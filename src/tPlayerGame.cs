@@ -553,7 +553,7 @@ public class tPlayerGame : MonoBehaviour
 						}
 					}
 					
-					tIAPManager.Get().AddSku(code, bOn, purchaseType, name, coins, bConsumable);
+					tIAPManager.Get().AddSku(code, bConsumable, purchaseType, name, coins, bOn);
 				}
 				iapIndex++;
 			}

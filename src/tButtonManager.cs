@@ -171,7 +171,7 @@ public class tButtonManager : MonoBehaviour
 					tButton potentialLongPress = GetMouseOnButton( mousePos );
 					// Long press applies only to non-drag buttons still under the pointer. After 1
 					// second held within the radius, it fires OnLongPress then OnReleased and
-					// returns to Idle, so no click follows.
+					// waits for the pointer to be lifted, so no click follows.
 					if ( ( potentialLongPress == m_mouseOnObj ) && ( !m_mouseOnObj.m_bCanDrag ) )
 					{
 						// non-drag button
@@ -186,7 +186,7 @@ public class tButtonManager : MonoBehaviour
 								
 								m_mouseOnObj = null;
 								
-								m_state.SetMain( (int)eState.Idle );
+								m_state.SetMain( (int)eState.Debounce );
 							}
 						}
 					}

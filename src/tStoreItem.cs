@@ -53,8 +53,9 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetTitle()
 	{
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		// Falls back to the default title when the app language has no localized entry.
-		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && m_locTitle[(int)appLang] != null )
+		// Falls back to the default title when the app language has no localized entry (Packs.txt
+		// writes a missing one as an empty string).
+		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && !string.IsNullOrEmpty(m_locTitle[(int)appLang]) )
 		{
 			return m_locTitle[(int)appLang];
 		}
@@ -63,7 +64,7 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetDescription()
 	{ 
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && m_locDescription[(int)appLang] != null )
+		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && !string.IsNullOrEmpty(m_locDescription[(int)appLang]) )
 		{
 			return m_locDescription[(int)appLang];
 		}

@@ -46,6 +46,7 @@ public class Play : IDisposable
 	{
 		Start();
 		PreviewLabs.PlayerPrefs.SetInt("TutorialStage", 6);
+		PreviewLabs.PlayerPrefs.Flush();
 		return this;
 	}
 
@@ -65,11 +66,14 @@ public class Play : IDisposable
 		Host.Wait(seconds);
 	}
 
+	/// <summary>Runs frames until the condition holds; fails after that many seconds of game time once
+	/// ten seconds of real time have passed too (work in the background takes real time).</summary>
 	public void WaitFor(Func<bool> condition, float seconds = 30.0f)
 	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		for (float t = 0; !condition(); t += GameHost.FrameTime)
 		{
-			Assert.True(t < seconds, "timed out; log:\n" + string.Join("\n", Engine.Log.Skip(Math.Max(0, Engine.Log.Count - 30))));
+			Assert.True(t < seconds || clock.ElapsedMilliseconds < 10000, "timed out; log:\n" + string.Join("\n", Engine.Log.Skip(Math.Max(0, Engine.Log.Count - 30))));
 			Host.Frame();
 		}
 	}
@@ -105,6 +109,18 @@ public class Play : IDisposable
 	public void Tap(GameObject target)
 	{
 		Host.Tap(target);
+	}
+
+	/// <summary>Taps until the tap has its effect: a screen that rebuilds its buttons (the store, when
+	/// its catalogue arrives) may take the first one away under the finger.</summary>
+	public void TapUntil(Func<GameObject> target, Func<bool> done)
+	{
+		for (int i = 0; i < 5 && !done(); i++)
+		{
+			Host.Tap(target());
+			Wait(0.5f);
+		}
+		Assert.True(done());
 	}
 
 	public string Scene

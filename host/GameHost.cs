@@ -79,6 +79,15 @@ namespace Host
 			Camera cam = Camera.main;
 			if (cam != null)
 			{
+				List<BoxCollider> panels = new List<BoxCollider>();
+				foreach (GameObject go in Engine.Objects)
+				{
+					BoxCollider box = go.GetComponent<BoxCollider>();
+					if (go.activeInHierarchy && box != null && box.enabled && go.GetComponent<tButton>() == null)
+					{
+						panels.Add(box);
+					}
+				}
 				foreach (GameObject go in Engine.Objects)
 				{
 					if (!go.activeInHierarchy)
@@ -87,6 +96,10 @@ namespace Host
 					}
 					Vector3 screen = cam.WorldToScreenPoint(go.transform.position);
 					if (screen.x < 0 || screen.x > UnityEngine.Screen.width || screen.y < 0 || screen.y > UnityEngine.Screen.height)
+					{
+						continue;
+					}
+					if (Covered(panels, go))
 					{
 						continue;
 					}
@@ -117,6 +130,24 @@ namespace Host
 			}
 			m_shown = items;
 			return items;
+		}
+
+		// Whether a dialog's panel (a collider that is not a button) lies nearer over the object.
+		static bool Covered(List<BoxCollider> panels, GameObject go)
+		{
+			Vector3 p = go.transform.position;
+			foreach (BoxCollider panel in panels)
+			{
+				Vector3 scale = panel.transform.lossyScale;
+				Vector3 centre = panel.transform.position + Vector3.Scale(panel.center, scale);
+				Vector3 half = Vector3.Scale(panel.size, scale) * 0.5f;
+				if (panel.transform != go.transform.parent && centre.z < p.z - 0.3f &&
+					Math.Abs(p.x - centre.x) <= Math.Abs(half.x) && Math.Abs(p.y - centre.y) <= Math.Abs(half.y))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		// The materials and pictures drawn by an object and its children that are not buttons themselves.

@@ -180,8 +180,8 @@ namespace Host
 			TopPanel(root.transform);
 			MessageBox(root.transform);
 			IAPDialog(root.transform);
-			Obj("SettingsDialog", root.transform, 0, 0, -12.0f).AddComponent<tSettingsDialog>();
-			Obj("LeaderboardDialog", root.transform, 0, 0, -12.0f).AddComponent<tLeaderboardDialog>();
+			SettingsDialog(root.transform);
+			LeaderboardDialog(root.transform);
 			Obj("LeaderboardManager", root.transform, 0, 0).AddComponent<tLeaderboardManager>();
 		}
 
@@ -248,6 +248,61 @@ namespace Host
 			});
 		}
 
+		static void SettingsDialog(Transform parent)
+		{
+			GameObject go = Obj("SettingsDialog", parent, 0, 0, -12.0f);
+			tSettingsDialog dialog = go.AddComponent<tSettingsDialog>();
+			Transform t = go.transform;
+			Panel("Panel", t, 0, 0, 0.1f, 10.0f, 16.0f, "Dialog");
+			Text("Title", t, 0, 7.0f, 0, "Settings", 0.5f);
+			Button("ButtonClose", t, 4.4f, 7.0f, -0.1f, 1.0f, 1.0f, "CloseIcon");
+			dialog.m_profilePic = Quad("ProfilePic", t, -3.2f, 5.0f, 0, 1.6f, 1.6f, "ProfilePic");
+			dialog.m_nameText = Text("Name", t, 1.0f, 5.0f, 0, null, 0.4f);
+			tButton sound = Button("ButtonSound", t, 0, 2.8f, -0.1f, 6.0f, 1.3f, "DialogButton");
+			dialog.m_soundText = Text("Label", sound.transform, 0, 0, -0.05f, null, 0.35f);
+
+			dialog.m_panelConnect = Obj("PanelConnect", t, 0, -1.0f, -0.1f).AddComponent<tPanelConnect>();
+			Transform c = dialog.m_panelConnect.transform;
+			Text("Connect", c, 0, 2.2f, 0, "ConnectWith", 0.35f);
+			dialog.m_panelConnect.m_facebookButton = Button("ButtonFacebook", c, 0, 1.0f, 0, 6.0f, 1.1f, "FacebookButton", "Facebook").gameObject;
+			dialog.m_panelConnect.m_googleButton = Button("ButtonGoogle", c, 0, -0.3f, 0, 6.0f, 1.1f, "GoogleButton", "Google").gameObject;
+			dialog.m_panelConnect.m_amazonButton = Button("ButtonAmazon", c, 0, -1.6f, 0, 6.0f, 1.1f, "AmazonButton", "Amazon").gameObject;
+			dialog.m_panelConnect.m_twitterButton = Button("ButtonTwitter", c, 0, -2.9f, 0, 6.0f, 1.1f, "TwitterButton", "Twitter").gameObject;
+			dialog.m_panelConnect.m_gameCenterButton = Button("ButtonGameCenter", c, 0, -4.2f, 0, 6.0f, 1.1f, "GameCenterButton", "GameCenter").gameObject;
+			dialog.m_panelConnect.m_button = dialog.m_panelConnect.m_facebookButton.GetComponent<tButton>();
+
+			dialog.m_panelLeader = Obj("PanelLeader", t, 0, -1.0f, -0.1f).AddComponent<tPanelLeader>();
+			Transform l = dialog.m_panelLeader.transform;
+			dialog.m_panelLeader.m_providerIcon = Quad("ProviderIcon", l, 0, 2.2f, 0, 1.0f, 1.0f, "ProviderIcon");
+			dialog.m_panelLeader.m_providerMaterials = new Material[] { Mat("FacebookButton"), Mat("GoogleButton"), Mat("AmazonButton") };
+			dialog.m_panelLeader.m_button = Button("ButtonLeaderboard", l, 0, 1.0f, 0, 6.0f, 1.1f, "DialogButton", "Leaderboard");
+			Button("ButtonAchievements", l, 0, -0.3f, 0, 6.0f, 1.1f, "DialogButton", "Achievements");
+			Button("ButtonLogout", l, 0, -1.6f, 0, 6.0f, 1.1f, "DialogButton", "LogoutFBTitle");
+		}
+
+		static void LeaderboardDialog(Transform parent)
+		{
+			GameObject go = Obj("LeaderboardDialog", parent, 0, 0, -12.5f);
+			tLeaderboardDialog dialog = go.AddComponent<tLeaderboardDialog>();
+			Transform t = go.transform;
+			Panel("Panel", t, 0, 0, 0.1f, 10.0f, 16.0f, "Dialog");
+			Text("Title", t, 0, 7.0f, 0, "Leaderboard", 0.5f);
+			Button("ButtonClose", t, 4.4f, 7.0f, -0.1f, 1.0f, 1.0f, "CloseIcon");
+			dialog.m_fontMaterials = new Material[] { Mat("Font"), Mat("FontPlayer") };
+			dialog.m_cardRoot = Obj("Cards", t, 0, 5.4f, -0.1f);
+			dialog.m_cardPrefab = Engine.Prefab(() =>
+			{
+				GameObject c = Obj("LeaderboardCard", null, 0, 0);
+				tLeaderboardCard card = c.AddComponent<tLeaderboardCard>();
+				card.m_background = Quad("PlayerBack", c.transform, 0, 0, 0.05f, 9.0f, 1.3f, "PlayerCard");
+				card.m_positionText = Text("Position", c.transform, -4.0f, 0, 0, null, 0.4f);
+				card.m_profilePic = Quad("Pic", c.transform, -2.8f, 0, 0, 1.0f, 1.0f, "ProfilePic");
+				card.m_nameText = Text("Name", c.transform, 0, 0, 0, null, 0.4f);
+				card.m_scoreText = Text("Score", c.transform, 3.6f, 0, 0, null, 0.4f);
+				return card;
+			});
+		}
+
 		static void MessageBox(Transform parent)
 		{
 			GameObject boxObj = Obj("MessageBox", parent, 0, 0, 0);
@@ -308,7 +363,7 @@ namespace Host
 			sound.m_voiceClips = new tAudioElement[0];
 
 			Obj("SocialManager", t, 0, 0).AddComponent<tSocialManager>();
-			Obj("Facebook", t, 0, 0).AddComponent<tFacebook>();
+			Obj("Facebook", t, 0, 0).AddComponent<tFacebook>().m_bProviderEnabled = true;
 			Obj("Google", t, 0, 0).AddComponent<tGoogle>().m_bProviderEnabled = true;
 			Obj("GameCircle", t, 0, 0).AddComponent<tGameCircle>().m_bProviderEnabled = true;
 			Obj("GameCenter", t, 0, 0).AddComponent<tGameCenter>();

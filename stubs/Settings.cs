@@ -55,6 +55,7 @@ namespace StandIn
 			NativeNotificationAgent.ResetStandIn();
 			TwitterSNS.ResetStandIn();
 			TwitterSNSAgent.ResetStandIn();
+			Facebook.Unity.FB.ResetStandIn();
 		}
 
 		static string Read(string name, string fallback)

@@ -34,6 +34,29 @@ public class Play : IDisposable
 		return StandIn.Settings.ParseDataPath;
 	}
 
+	/// <summary>Store rows with their files, as a tester would put them in the Parse folder.</summary>
+	public static void WriteStore(string parse, params string[] rows)
+	{
+		List<string> json = new List<string>();
+		for (int i = 0; i < rows.Length; i++)
+		{
+			// id|title|row|col|purchaseType|coins|extra fields
+			string[] f = rows[i].Split('|');
+			File.Copy(Resource("Packs/" + (f[0] == "236" ? "236" : "237") + ".bytes"), Path.Combine(parse, f[0] + ".zip"), true);
+			File.Copy(Resource("StorePics/240.png"), Path.Combine(parse, f[0] + "_preview.png"), true);
+			json.Add("{\"objectId\":\"s" + f[0] + "\",\"createdAt\":\"2026-01-01T00:00:00.000Z\",\"updatedAt\":\"2026-01-0" + (1 + i % 9) + "T00:00:00.000Z\"," +
+				"\"packId\":" + f[0] + ",\"title\":\"" + f[1] + "\",\"description\":\"First line|Second|Third\",\"rowNum\":" + f[2] + ",\"colNum\":" + f[3] +
+				",\"purchaseType\":" + f[4] + ",\"coins\":" + f[5] + ",\"languageAvailable\":\"en,fr,\",\"regionPublishAvailable\":\"any\"" + (f.Length > 6 ? "," + f[6] : string.Empty) +
+				",\"packfile\":{\"__type\":\"File\",\"name\":\"" + f[0] + ".zip\"},\"packPreviewImage\":{\"__type\":\"File\",\"name\":\"" + f[0] + "_preview.png\"}}");
+		}
+		File.WriteAllText(Path.Combine(parse, "Store.json"), "[" + string.Join(",\n", json) + "]");
+	}
+
+	public static string Resource(string path)
+	{
+		return Path.Combine(AppContext.BaseDirectory, "Resources", path);
+	}
+
 	/// <summary>Starts (or quits and starts again) from the splash screen.</summary>
 	public Play Start(string scene = "Splash")
 	{
@@ -179,10 +202,21 @@ public static class Steps
 	/// <summary>From the store, opens an owned pack and chooses a difficulty; the puzzle is dealt.</summary>
 	public static void OpenPack(this Play play, int packID, int difficulty)
 	{
+		play.TapPack(packID);
+		play.ChooseDifficulty(difficulty);
+	}
+
+	/// <summary>Taps an owned pack in the store, once the help box of a second visit is closed.</summary>
+	public static void TapPack(this Play play, int packID)
+	{
 		play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
 		play.Wait(1.0f);
+		if (play.Tappable("OkButton").Count > 0)
+		{
+			play.Tap("OkButton");
+			play.Wait(1.5f);
+		}
 		play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == packID).Object);
-		play.ChooseDifficulty(difficulty);
 	}
 
 	public static void ChooseDifficulty(this Play play, int difficulty)

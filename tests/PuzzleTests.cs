@@ -34,8 +34,7 @@ public class PuzzleTests
 	{
 		using (Play play = new Play().StartAfterTutorial())
 		{
-			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
-			play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == 237).Object);
+			play.TapPack(237);
 			play.WaitFor(() => play.Tappable("ButtonSize").Count == 4);
 			play.Wait(1.0f);
 			List<string> texts = play.Texts();
@@ -187,8 +186,7 @@ public class PuzzleTests
 			List<string> before = play.Tiles().Select(Describe).OrderBy(s => s).ToList();
 
 			play.Start();
-			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
-			play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == 237).Object);
+			play.TapPack(237);
 			play.WaitForPuzzle();
 
 			Assert.Equal(1, tPlayerGame.Get().m_difficulty);

@@ -76,8 +76,7 @@ public class ShopTests
 			File.WriteAllText(Path.Combine(parse, "config.json"), "{\"HintShuffleCost\": 30}");
 			play.Start();
 			play.WaitFor(() => play.Scene == "PackStore" && tPlayerGame.Get().GetHintShufflePrice() == 30);
-			play.Wait(1.0f);
-			play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == 236).Object);
+			play.TapPack(236);
 			play.WaitForPuzzle();
 			play.Tap("ShuffleButton");
 			play.WaitFor(() => play.Shows("Shuffle the tiles that are left?"));

@@ -10,34 +10,11 @@ using Xunit;
 /// catalogue, icons and colours synced from the Parse stand-in.</summary>
 public class StoreTests
 {
-	static string Resource(string path)
-	{
-		return Path.Combine(AppContext.BaseDirectory, "Resources", path);
-	}
-
-	/// <summary>Store rows with their files, as a tester would put them in the Parse folder.</summary>
-	static void WriteStore(string parse, params string[] rows)
-	{
-		List<string> json = new List<string>();
-		for (int i = 0; i < rows.Length; i++)
-		{
-			// id|title|row|col|purchaseType|coins|extra fields
-			string[] f = rows[i].Split('|');
-			File.Copy(Resource("Packs/" + (f[0] == "236" ? "236" : "237") + ".bytes"), Path.Combine(parse, f[0] + ".zip"), true);
-			File.Copy(Resource("StorePics/240.png"), Path.Combine(parse, f[0] + "_preview.png"), true);
-			json.Add("{\"objectId\":\"s" + f[0] + "\",\"createdAt\":\"2026-01-01T00:00:00.000Z\",\"updatedAt\":\"2026-01-0" + (1 + i % 9) + "T00:00:00.000Z\"," +
-				"\"packId\":" + f[0] + ",\"title\":\"" + f[1] + "\",\"description\":\"First line|Second|Third\",\"rowNum\":" + f[2] + ",\"colNum\":" + f[3] +
-				",\"purchaseType\":" + f[4] + ",\"coins\":" + f[5] + ",\"languageAvailable\":\"en,fr,\",\"regionPublishAvailable\":\"any\"" + (f.Length > 6 ? "," + f[6] : string.Empty) +
-				",\"packfile\":{\"__type\":\"File\",\"name\":\"" + f[0] + ".zip\"},\"packPreviewImage\":{\"__type\":\"File\",\"name\":\"" + f[0] + "_preview.png\"}}");
-		}
-		File.WriteAllText(Path.Combine(parse, "Store.json"), "[" + string.Join(",\n", json) + "]");
-	}
-
 	/// <summary>A store synced from a server that sells the bundled catalogue's packs.</summary>
 	static Play SyncedStore()
 	{
 		Play play = new Play();
-		WriteStore(play.Parse(), "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "240|Fruit|1|2|1|100",
+		Play.WriteStore(play.Parse(), "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "240|Fruit|1|2|1|100",
 			"241|Vegetables|2|2|0|0", "242|Flags|3|1|1|200", "244|Boats|3|2|1|50");
 		play.StartAfterTutorial();
 		play.WaitFor(() => play.Scene == "PackStore" && File.Exists(Path.Combine(StandIn.Settings.PersistentDataPath, "Packs", "Packs.txt")));
@@ -113,7 +90,7 @@ public class StoreTests
 			Assert.Contains("50", play.Texts());
 			play.WaitFor(() => tPackManager.Get().GetStoreItemFromID(244).GetPreview() != null);
 			Texture2D preview = tPackManager.Get().GetStoreItemFromID(244).GetPreview();
-			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Resource("StorePics/240.png"))), GameHost.Hash(preview.GetRawTextureData()));
+			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Play.Resource("StorePics/240.png"))), GameHost.Hash(preview.GetRawTextureData()));
 
 			play.Tap("ButtonGetPack");
 			play.WaitFor(() => play.Shows("Log in to keep your packs on every device."));
@@ -186,18 +163,18 @@ public class StoreTests
 		using (Play play = new Play())
 		{
 			string parse = play.Parse();
-			WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Trains|1|2|0|0",
+			Play.WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Trains|1|2|0|0",
 				"251|Only French|1|3|0|0|\"languageAvailable\":\"fr,\"", "252|Not Here|1|4|0|0|\"regionPublishDenied\":\"en\"");
 			string store = File.ReadAllText(Path.Combine(parse, "Store.json")).Replace("\"languageAvailable\":\"en,fr,\",\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"", "\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"");
 			File.WriteAllText(Path.Combine(parse, "Store.json"), store);
-			string icon = Convert.ToBase64String(File.ReadAllBytes(Resource("StorePics/243.png")));
+			string icon = Convert.ToBase64String(File.ReadAllBytes(Play.Resource("StorePics/243.png")));
 			File.WriteAllText(Path.Combine(parse, "StoreImage.json"), "[{\"objectId\":\"i250\",\"createdAt\":\"2026-02-01T00:00:00.000Z\",\"updatedAt\":\"2026-02-01T00:00:00.000Z\",\"packId\":250,\"packImageData\":{\"__type\":\"Bytes\",\"base64\":\"" + icon + "\"}}]");
 
 			play.StartAfterTutorial();
 			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("StoreItemButton").Count == 1);
 			Assert.Equal(250, play.Tappable("StoreItemButton")[0].Object.GetComponent<tButton>().m_ID);
 			Assert.True(play.Shows("Trains"));
-			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Resource("StorePics/243.png"))), play.Tappable("StoreItemButton")[0].Pictures);
+			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Play.Resource("StorePics/243.png"))), play.Tappable("StoreItemButton")[0].Pictures);
 			Assert.True(File.Exists(Path.Combine(tPackManager.Get().GetPackPicsPath(), "250.png")));
 			play.WaitFor(() => tPlayer.Get().GetStoreImagesTimeStamp() == new DateTime(2026, 2, 1));
 			Assert.Equal(4, tPackManager.Get().GetNumStoreItems());

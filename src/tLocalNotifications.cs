@@ -173,7 +173,7 @@ public class tLocalNotifications : MonoBehaviour
 
             PreviewLabs.PlayerPrefs.SetInt("NotificationID", m_uniqueID);
 
-            tPlayer.Get().SetPrefsDateTime("m_mondayNotificationSet", mondayEvening);
+            tPlayer.Get().SetPrefsDateTime("MondayNotifyDT", mondayEvening);
         }
     }
 

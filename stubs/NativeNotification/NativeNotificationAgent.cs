@@ -1,15 +1,28 @@
 // Stand-in for the Native Notification plug-in's agent: keeps the game's listener object alive across
-// scene loads and carries the notification-clicked event (never raised: nobody taps a notification).
+// scene loads and raises the notification-clicked event when the device's user taps one (Tap).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class NativeNotificationAgent
 {
-	// Events the stand-in never raises are still cleared by ResetStandIn (hence CS0414).
-#pragma warning disable CS0414
 	public static event Action<Dictionary<string, string>> OnNotificationClicked;
-#pragma warning restore CS0414
+
+	/// <summary>The device's user taps a scheduled notification: its fields arrive on a later frame.</summary>
+	public static void Tap(NativeNotification.Scheduled notification)
+	{
+		Engine.Later(() =>
+		{
+			if (OnNotificationClicked != null)
+			{
+				Dictionary<string, string> fields = new Dictionary<string, string>();
+				fields["id"] = notification.id.ToString();
+				fields["title"] = notification.title;
+				fields["text"] = notification.text;
+				OnNotificationClicked(fields);
+			}
+		});
+	}
 
 	static GameObject s_kept;
 

@@ -48,26 +48,10 @@ public static class TwitterSNSAgent
 		s_kept = null;
 	}
 
-	/// <summary>Keeps the first object (and alsoRetain) across scene loads and sets instanceFound; a later
-	/// one is destroyed while the kept one lives. A flag left set when the kept object is gone (after a
-	/// stand-in reset) is not trusted.</summary>
+	/// <summary>Keeps the first listener object across scene loads; a later one is destroyed.</summary>
 	public static void RetainGameObject(ref bool instanceFound, GameObject go, GameObject[] alsoRetain)
 	{
-		if (instanceFound && s_kept != null && s_kept != go)
-		{
-			UnityEngine.Object.Destroy(go);
-			return;
-		}
-		instanceFound = true;
-		s_kept = go;
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		if (alsoRetain != null)
-		{
-			foreach (GameObject other in alsoRetain)
-			{
-				UnityEngine.Object.DontDestroyOnLoad(other);
-			}
-		}
+		StandIn.PluginObject.Retain(ref s_kept, ref instanceFound, go, alsoRetain);
 	}
 
 	internal static void RaiseUserLoggedIn() { Raise(OnUserLoggedIn); }

@@ -223,29 +223,32 @@ namespace Host
 			Frame();
 		}
 
+		// The commands that are not taps let a third of a second pass, for their effect to show.
+		const float CommandTime = 0.33f;
+
 		public void Back()
 		{
 			Input.PressKey(KeyCode.Escape);
-			Frame();
+			Wait(CommandTime);
 		}
 
 		public void Pause()
 		{
 			Engine.ApplicationPause(true);
-			Frame();
+			Wait(CommandTime);
 		}
 
 		public void Resume()
 		{
 			Engine.ApplicationPause(false);
-			Frame();
+			Wait(CommandTime);
 		}
 
 		/// <summary>Clicks an immediate-mode GUI button by its label.</summary>
 		public void Gui(string label)
 		{
 			Engine.ClickGui(label);
-			Frame();
+			Wait(CommandTime);
 		}
 	}
 }

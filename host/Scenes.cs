@@ -447,14 +447,16 @@ namespace Host
 				button.m_titleText = Text("Title", t, 0, -1.1f, -0.2f, null, 0.25f);
 				if (bOwned)
 				{
-					button.m_rankObj = Quad("Rank", t, 0.8f, 1.1f, -0.2f, 0.7f, 0.5f, "Rank");
-					button.m_levelNumObj = Text("LevelNum", button.m_rankObj.transform.parent, 0.8f, 1.1f, -0.3f, null, 0.3f);
+					button.m_rankObj = Obj("Rank", t, 0.8f, 1.1f, -0.2f);
+					Quad("Back", button.m_rankObj.transform, 0, 0, 0, 0.7f, 0.5f, "Rank");
+					button.m_levelNumObj = Text("LevelNum", button.m_rankObj.transform, 0, 0, -0.1f, null, 0.3f);
 					button.m_tickObj = Quad("Tick", t, 0.8f, 1.1f, -0.2f, 0.5f, 0.5f, "Tick");
 				}
 				else
 				{
-					button.m_freeBanner = Quad("FreeBanner", t, -0.6f, 1.1f, -0.2f, 1.0f, 0.4f, "FreeBanner");
-					Text("Free", button.m_freeBanner.transform.parent, -0.6f, 1.1f, -0.3f, "FREE", 0.25f);
+					button.m_freeBanner = Obj("FreeBanner", t, -0.6f, 1.1f, -0.2f);
+					Quad("Back", button.m_freeBanner.transform, 0, 0, 0, 1.0f, 0.4f, "FreeBanner");
+					Text("Free", button.m_freeBanner.transform, 0, 0, -0.1f, "FREE", 0.25f);
 				}
 				return button;
 			});

@@ -30,9 +30,6 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
-		/// <summary>Exceptions thrown by the game's messages (Unity logs them and goes on).</summary>
-		public static int ExceptionCount { get; private set; }
-
 		/// <summary>Where the game's log goes besides the Log list (Console by default; null for none).</summary>
 		public static System.IO.TextWriter LogWriter = Console.Out;
 
@@ -92,7 +89,6 @@ namespace UnityEngine
 		{
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
-			Time.frameCount++;
 
 			Action[] later;
 			lock (s_lock)
@@ -178,10 +174,8 @@ namespace UnityEngine
 			s_building = false;
 			s_prefabMode = false;
 			QuitRequested = false;
-			ExceptionCount = 0;
 			Time.time = 0.0f;
 			Time.deltaTime = 0.0f;
-			Time.frameCount = 0;
 			Random.s_random = new System.Random(randomSeed);
 			Input.Reset();
 			Social.Active = null;
@@ -727,7 +721,6 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				ExceptionCount++;
 				Debug.LogException(e.InnerException);
 			}
 		}
@@ -740,7 +733,6 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				ExceptionCount++;
 				Debug.LogException(e);
 			}
 		}
@@ -798,8 +790,7 @@ namespace UnityEngine
 				}
 				catch (Exception e)
 				{
-					ExceptionCount++;
-					Debug.LogException(e);
+						Debug.LogException(e);
 					co.m_done = true;
 					return;
 				}

@@ -20,11 +20,6 @@ namespace UnityEngine
 			set { m_name = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return m_instanceID;
-		}
-
 		static bool IsNull(Object o)
 		{
 			return (object)o == null || o.m_destroyed;
@@ -193,24 +188,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T found = GetComponent<T>();
-			if (found != null)
-			{
-				return found;
-			}
-			foreach (Transform child in m_transform.m_children)
-			{
-				found = child.gameObject.GetComponentInChildren<T>();
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -291,10 +268,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled
-		{
-			get { return m_enabled && m_gameObject.activeInHierarchy; }
-		}
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -27,12 +27,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
 		public void SetColor(string propertyName, Color color)
 		{
 			m_colors[propertyName] = color;
@@ -111,9 +105,7 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5
+		RGBA32 = 4
 	}
 
 	/// <summary>Keeps the image bytes it is given and reads the size from a PNG or JPEG header.</summary>

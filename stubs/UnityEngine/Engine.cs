@@ -121,9 +121,12 @@ namespace UnityEngine
 			StepRoutines();
 
 			s_guiDrawn.Clear();
-			foreach (MonoBehaviour mb in LiveBehaviours())
+			foreach (MonoBehaviour mb in live)
 			{
-				Call(mb, "OnGUI", null);
+				if (mb.m_live && !mb.m_destroyed)
+				{
+					Call(mb, "OnGUI", null);
+				}
 			}
 			s_guiClick = null;
 

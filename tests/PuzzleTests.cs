@@ -19,6 +19,7 @@ public class PuzzleTests
 			foreach (string text in texts)
 			{
 				play.WaitFor(() => play.Shows(text) && tGridControl.Get().InputEnabled());
+				Assert.Empty(new[] { "UndoButton", "ShuffleButton", "ShowFreeButton" }.SelectMany(play.Tappable));
 				play.MatchPair();
 			}
 

@@ -297,15 +297,35 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Records the state played and the triggers set; runs no animation.</summary>
+	/// <summary>
+	/// Records the state played and the triggers set; runs no animation. A state the scene gives a
+	/// place (Place) moves the object there at once, where the state would leave it once played.
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		[NonSerialized] string m_state;
 		[NonSerialized] readonly List<string> m_triggers = new List<string>();
+		[NonSerialized] readonly Dictionary<string, Vector3> m_places = new Dictionary<string, Vector3>();
+
+		/// <summary>Host: the local position in which the state leaves the object.</summary>
+		public void Place(string stateName, Vector3 localPosition)
+		{
+			m_places[stateName] = localPosition;
+		}
 
 		public void Play(string stateName)
 		{
+			Enter(stateName);
+		}
+
+		void Enter(string stateName)
+		{
 			m_state = stateName;
+			Vector3 place;
+			if (m_places.TryGetValue(stateName, out place))
+			{
+				transform.localPosition = place;
+			}
 		}
 
 		public void SetTrigger(string name)
@@ -314,7 +334,7 @@ namespace UnityEngine
 			{
 				m_triggers.Add(name);
 			}
-			m_state = name;
+			Enter(name);
 		}
 
 		public void ResetTrigger(string name)

@@ -43,7 +43,8 @@ namespace Host
 
 		List<Item> m_shown = new List<Item>();
 
-		/// <summary>Starts the game afresh: an empty world, the scenes registered, the first scene loaded.</summary>
+		/// <summary>Starts the game afresh: an empty world, the scenes registered, the first scene loaded.
+		/// Random is seeded with randomSeed: the program gives the clock, tests a fixed seed.</summary>
 		public GameHost(string firstScene = "Splash", int randomSeed = 1)
 		{
 			Engine.Reset(randomSeed);

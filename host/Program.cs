@@ -12,7 +12,7 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string first = args.Length > 0 && args[0] == "TwitterSNSTest" ? "TwitterSNSTest" : "Splash";
-			GameHost host = new GameHost(first);
+			GameHost host = new GameHost(first, Environment.TickCount);
 			Console.WriteLine(Help);
 			host.Wait(GameHost.FrameTime);
 			string line;
@@ -45,7 +45,10 @@ namespace Host
 						case "pause": host.Pause(); break;
 						case "resume": host.Resume(); break;
 						case "gui": host.Gui(arg.Replace("\\n", "\n")); break;
-						case "quit": return 0;
+						case "quit":
+							// As a phone closes an app: from the background, where the game saves.
+							host.Pause();
+							return 0;
 						default: Console.WriteLine(Help); break;
 					}
 				}

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Decides when tMoPub shows ads, from the ad settings the server config gives tPlayerGame, and
 /// makes the offers that go with ads: rate the app, the coin booster and remove ads. The banner
-/// shows in the game; interstitials come on the triggers at the frequency the day since install
+/// comes up in the game and stays in the store; interstitials come on the triggers at the frequency the day since install
 /// allows; no-ads stops them all.
 /// </summary>
 public class tAdManager : MonoBehaviour
@@ -75,11 +75,6 @@ public class tAdManager : MonoBehaviour
 			case eTrigger.DuringGameplay:
 				// Counts play time only: an ad never comes in the middle of a puzzle.
 				m_playTime += tGameTime.Get().Delta();
-				break;
-
-			case eTrigger.GoingToStore:
-				ShowBanner(false);
-				Interstitial(trigger);
 				break;
 
 			default:

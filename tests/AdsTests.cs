@@ -33,16 +33,20 @@ public class AdsTests
 	}
 
 	[Fact]
-	public void TheBannerShowsInTheGameButNotWithNoAds()
+	public void TheBannerShowsInTheGameAndStaysInTheStoreButNotWithNoAds()
 	{
 		using (Play play = new Play().StartAfterTutorial())
 		{
 			play.OpenPack(236, 0);
 			Assert.True(MoPubAndroid.BannerVisible);
 			play.Tap("ButtonStore");
-			play.WaitFor(() => play.Scene == "PackStore" && !MoPubAndroid.BannerVisible);
+			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
+			Assert.True(MoPubAndroid.BannerVisible);
+			// The owned row sits at the top, clear of the banner.
+			Assert.True(play.Tappable("PackButton")[0].ScreenPos.y > play.Tappable("StoreItemButton").Max(i => i.ScreenPos.y));
 
 			tPlayer.Get().SetNoAds(true);
+			Assert.False(MoPubAndroid.BannerVisible);
 			play.TapPack(236);
 			play.WaitForPuzzle();
 			Assert.False(MoPubAndroid.BannerVisible);

@@ -245,6 +245,18 @@ namespace Host
 			Wait(CommandTime);
 		}
 
+		/// <summary>The device's user taps the scheduled notification with this id.</summary>
+		public void Notification(int id)
+		{
+			NativeNotification.Scheduled scheduled = NativeNotification.ScheduledNotifications.Find(n => n.id == id);
+			if (scheduled == null)
+			{
+				throw new ArgumentException("No notification " + id + " is scheduled.");
+			}
+			NativeNotificationAgent.Tap(scheduled);
+			Wait(CommandTime);
+		}
+
 		/// <summary>Clicks an immediate-mode GUI button by its label.</summary>
 		public void Gui(string label)
 		{

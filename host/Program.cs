@@ -7,7 +7,7 @@ namespace Host
 {
 	public static class Program
 	{
-		const string Help = "commands: wait S | show | tap N | hold N | back | pause | resume | gui LABEL | quit";
+		const string Help = "commands: wait S | show | tap N | hold N | back | pause | resume | notification ID | gui LABEL | quit";
 
 		public static int Main(string[] args)
 		{
@@ -44,6 +44,7 @@ namespace Host
 						case "back": host.Back(); break;
 						case "pause": host.Pause(); break;
 						case "resume": host.Resume(); break;
+						case "notification": host.Notification(int.Parse(arg)); break;
 						case "gui": host.Gui(arg.Replace("\\n", "\n")); break;
 						case "quit":
 							// As a phone closes an app: from the background, where the game saves.

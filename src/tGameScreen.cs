@@ -152,6 +152,7 @@ public class tGameScreen : MonoBehaviour
 				m_puzzleRoot.SetActive(true);
 				SetupPuzzle();
 				StartPuzzle();
+				tLocalNotifications.Get().SetCurrentWord(tPackManager.Get().GetPackZip().GetWordText(tPlayer.Get().GetCurrentPack().GetLevel()));
 				tPackState packState = tPlayerGame.Get().GetCurrentPackState();
 				packState.PuzzleInPlay(true);
 				// Hint buttons appear only once the tutorial is past stage 5.
@@ -166,6 +167,7 @@ public class tGameScreen : MonoBehaviour
 			{
 				CheckCheatKeys();
 				tAdManager.Get().Trigger(tAdManager.eTrigger.DuringGameplay);
+				tLocalNotifications.Get().SetNumPiecesLeft(tGridControl.Get().GetNumActiveTiles());
 				if (tGridControl.Get().CheckForComplete())
 				{
 					tPackState packState = tPlayerGame.Get().GetCurrentPackState();

@@ -181,13 +181,19 @@ public class AdsTests
 	}
 
 	[Fact]
-	public void PausingSchedulesTheRemindersAndTheMondayNoteWhichAStartCancels()
+	public void PausingSchedulesTheRemindersTheTilesLeftFirstAndTheMondayNoteWhichAStartCancels()
 	{
 		using (Play play = new Play().StartAfterTutorial())
 		{
 			play.OpenPack(237, 0);
+			play.MatchPair();
+			int left = play.Tiles().Count;
+			string word = tPackManager.Get().GetPackZip().GetWordText(tPlayer.Get().GetCurrentPack().GetLevel()).ToUpper();
 			play.Host.Pause();
 			Assert.Equal(7, NativeNotification.ScheduledNotifications.Count);
+			// The first reminder tells the tiles left in the puzzle in play and the picture they hide.
+			Assert.Contains(NativeNotification.ScheduledNotifications[0].text,
+				new[] { "Only " + left + " tiles left to find the " + word + "!", left + " tiles stand between you and " + word + "." });
 			int first = NativeNotification.ScheduledNotifications[0].seconds;
 			int[] days = { 0, 1, 9, 18, 27, 59 };
 			Assert.Equal(days.Select(d => first + d * 86400), NativeNotification.ScheduledNotifications.Take(6).Select(n => n.seconds));

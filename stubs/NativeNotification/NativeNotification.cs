@@ -1,6 +1,9 @@
 // Stand-in for the Native Notification plug-in's scheduler: the device keeps the scheduled local
-// notifications (id, title, text, seconds from scheduling) in a list; nothing is ever delivered.
-// Scheduling an id again replaces the earlier one; CancelAllScheduledNotifications empties the list.
+// notifications (id, title, text, seconds from scheduling) in a list and logs each one scheduled and
+// each cancel, as its tray would show them; nothing is delivered by itself (the host's `notification`
+// command taps one). Scheduling an id again replaces the earlier one; CancelAllScheduledNotifications
+// empties the list.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +15,7 @@ public static class NativeNotification
 		public readonly string title;
 		public readonly string text;
 		public readonly int seconds;
+		readonly DateTime m_fires;
 
 		internal Scheduled(int id, string title, string text, int seconds)
 		{
@@ -19,11 +23,12 @@ public static class NativeNotification
 			this.title = title;
 			this.text = text;
 			this.seconds = seconds;
+			m_fires = DateTime.Now.AddSeconds(seconds);
 		}
 
 		public override string ToString()
 		{
-			return id + " +" + seconds + "s " + title + ": " + text;
+			return id + " at " + m_fires.ToString("yyyy-MM-dd HH:mm:ss") + " (+" + seconds + " s): " + title + ": " + text;
 		}
 	}
 
@@ -39,11 +44,14 @@ public static class NativeNotification
 		bool autoCancel, Color lightColor, bool sound, string soundName, bool vibrate, int seconds)
 	{
 		ScheduledNotifications.RemoveAll(n => n.id == id);
-		ScheduledNotifications.Add(new Scheduled(id, title, text, seconds));
+		Scheduled scheduled = new Scheduled(id, title, text, seconds);
+		ScheduledNotifications.Add(scheduled);
+		Debug.Log("Notification scheduled: " + scheduled);
 	}
 
 	public static void CancelAllScheduledNotifications()
 	{
+		Debug.Log("Notifications cancelled: " + ScheduledNotifications.Count);
 		ScheduledNotifications.Clear();
 	}
 }

@@ -11,7 +11,7 @@ namespace Host
 	{
 		public const float FrameTime = 1.0f / 30.0f;
 
-		/// <summary>One thing on screen: a text, or an object that can be tapped.</summary>
+		/// <summary>One thing on screen: a text, a picture, or an object that can be tapped.</summary>
 		public class Item
 		{
 			public int Number;
@@ -26,7 +26,8 @@ namespace Host
 			{
 				if (!Tappable)
 				{
-					return string.Format("{0,3} text   \"{1}\"", Number, Text.Replace("\n", "\\n"));
+					return Text == null ? string.Format("{0,3} pic    {1} picture {2}", Number, Object.name, Pictures)
+						: string.Format("{0,3} text   \"{1}\"{2}", Number, Text.Replace("\n", "\\n"), Materials.Length > 0 ? " material " + Materials : string.Empty);
 				}
 				string detail = string.Empty;
 				if (Materials.Length > 0)
@@ -73,7 +74,7 @@ namespace Host
 			}
 		}
 
-		/// <summary>What is on screen now, top to bottom: texts and tappable objects, numbered.</summary>
+		/// <summary>What is on screen now, top to bottom: texts, pictures and tappable objects, numbered.</summary>
 		public List<Item> Show()
 		{
 			List<Item> items = new List<Item>();
@@ -108,7 +109,9 @@ namespace Host
 					Renderer r = go.GetComponent<Renderer>();
 					if (text != null && !string.IsNullOrEmpty(text.text) && (r == null || r.enabled))
 					{
-						items.Add(new Item { Object = go, Text = text.text, ScreenPos = screen });
+						// A text drawn in another font than the plain one (the player's own leaderboard card) says so.
+						string font = r != null && r.sharedMaterial != null ? r.sharedMaterial.name.Replace(" (Instance)", string.Empty) : "Font";
+						items.Add(new Item { Object = go, Text = text.text, ScreenPos = screen, Materials = font == "Font" ? string.Empty : font });
 					}
 					BoxCollider box = go.GetComponent<BoxCollider>();
 					if (box != null && box.enabled && go.GetComponent<tButton>() != null)
@@ -116,6 +119,15 @@ namespace Host
 						Item item = new Item { Object = go, Tappable = true, ScreenPos = screen };
 						Describe(go, item, true);
 						items.Add(item);
+					}
+					else if (text == null && r != null && r.enabled && r.sharedMaterial != null && !InButton(go))
+					{
+						// A picture drawn outside the buttons (a player's picture).
+						Texture2D tex = r.sharedMaterial.mainTexture as Texture2D;
+						if (tex != null && tex.GetRawTextureData().Length > 0)
+						{
+							items.Add(new Item { Object = go, Pictures = Hash(tex.GetRawTextureData()), ScreenPos = screen });
+						}
 					}
 				}
 			}
@@ -131,6 +143,18 @@ namespace Host
 			}
 			m_shown = items;
 			return items;
+		}
+
+		static bool InButton(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				if (t.GetComponent<tButton>() != null)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		// Whether a dialog's panel (a collider that is not a button) lies nearer over the object.

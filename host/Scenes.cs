@@ -282,7 +282,7 @@ namespace Host
 
 		static void LeaderboardDialog(Transform parent)
 		{
-			GameObject go = Obj("LeaderboardDialog", parent, 0, 0, -12.5f);
+			GameObject go = Obj("LeaderboardDialog", parent, 0, 0, -12.6f);
 			tLeaderboardDialog dialog = go.AddComponent<tLeaderboardDialog>();
 			Transform t = go.transform;
 			Panel("Panel", t, 0, 0, 0.1f, 10.0f, 16.0f, "Dialog");
@@ -336,17 +336,25 @@ namespace Host
 			globals.m_titleLogo = Picture("TitleLogo");
 			Transform t = root.transform;
 
+			// One store's build (BUILD_STORE): Google (Facebook and Google Play Games) or Amazon (Facebook and GameCircle).
+			bool amazon = StandIn.Settings.BuildStore == "Amazon";
 			tProjectSettings settings = Obj("ProjectSettings", t, 0, 0).AddComponent<tProjectSettings>();
-			settings.m_platform = tProjectSettings.ePlatform.Google;
+			settings.m_platform = amazon ? tProjectSettings.ePlatform.Amazon : tProjectSettings.ePlatform.Google;
 			settings.m_iapSkuPrefixAndroid = "com.example.tilematch";
 			settings.m_googleLeaderboardID = "leaderboard_score";
-			settings.m_gameCircleLeaderboardID = "leaderboard_score";
+			settings.m_gameCircleLeaderboardID = "amazon_leaderboard_score";
 			settings.m_MoPub_BannerAndroidPhone = "banner-phone";
 			settings.m_MoPub_BannerAndroidTablet = "banner-tablet";
 			settings.m_MoPub_StaticAndroidPhone = "static-phone";
 			settings.m_MoPub_StaticAndroidTablet = "static-tablet";
 			settings.m_MoPub_VideoAndroidPhone = "video-phone";
 			settings.m_MoPub_VideoAndroidTablet = "video-tablet";
+			settings.m_MoPub_BannerAmazonPhone = "amazon-banner-phone";
+			settings.m_MoPub_BannerAmazonTablet = "amazon-banner-tablet";
+			settings.m_MoPub_StaticAmazonPhone = "amazon-static-phone";
+			settings.m_MoPub_StaticAmazonTablet = "amazon-static-tablet";
+			settings.m_MoPub_VideoAmazonPhone = "amazon-video-phone";
+			settings.m_MoPub_VideoAmazonTablet = "amazon-video-tablet";
 
 			Obj("Player", t, 0, 0).AddComponent<tPlayer>().m_blankProfilePic = Picture("BlankProfile");
 			Obj("Localization", t, 0, 0).AddComponent<tLocalization>().m_csv = (TextAsset)Resources.Load("Localization");
@@ -364,8 +372,8 @@ namespace Host
 
 			Obj("SocialManager", t, 0, 0).AddComponent<tSocialManager>();
 			Obj("Facebook", t, 0, 0).AddComponent<tFacebook>().m_bProviderEnabled = true;
-			Obj("Google", t, 0, 0).AddComponent<tGoogle>().m_bProviderEnabled = true;
-			Obj("GameCircle", t, 0, 0).AddComponent<tGameCircle>().m_bProviderEnabled = true;
+			Obj("Google", t, 0, 0).AddComponent<tGoogle>().m_bProviderEnabled = !amazon;
+			Obj("GameCircle", t, 0, 0).AddComponent<tGameCircle>().m_bProviderEnabled = amazon;
 			Obj("GameCenter", t, 0, 0).AddComponent<tGameCenter>();
 			Obj("Twitter", t, 0, 0).AddComponent<tTwitter>();
 			Obj("MoPub", t, 0, 0).AddComponent<tMoPub>();

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Facebook.Unity;
 
 /// <summary>
-/// Facebook as a social provider: log-in gives the player's id and name; scores go to the app's
-/// scores, whose list is the game's own leaderboard dialog; packs can be shared.
+/// Facebook as a social provider: log-in gives the player's id, name and picture; scores go to the
+/// app's scores, whose list is the game's own leaderboard dialog; packs can be shared.
 /// </summary>
 public class tFacebook : tSocialBase
 {
@@ -13,6 +13,7 @@ public class tFacebook : tSocialBase
 	private bool		m_bRequestDone;
 	private bool		m_bRequestFailed;
 	private string		m_picURL = null;
+	private WWW			m_picWWW = null;
 
 	private static tFacebook s_instance = null;
 
@@ -86,7 +87,6 @@ public class tFacebook : tSocialBase
 								tPlayer.Get().SetLoginMethod(tSocialManager.eSocialNetwork.Facebook);
 								tPlayer.Get().SetPlayerName(me["name"]);
 								tPlayer.Get().SetSocialID(me["id"]);
-								tPlayer.Get().SetProfilePic(null);
 							}
 							m_bRequestDone = true;
 						});
@@ -96,7 +96,42 @@ public class tFacebook : tSocialBase
 					case 1:
 						if (m_bRequestDone)
 						{
-							m_state.SetMain(m_bUserLoggedIn ? (int)eState.Idle : (int)eState.LoginFailed);
+							if (!m_bUserLoggedIn)
+							{
+								m_state.SetMain((int)eState.LoginFailed);
+								break;
+							}
+							RequestProfilePicURL("me");
+							m_state.IncSub();
+						}
+						break;
+
+					case 2:
+						// The player's picture is downloaded as GameCircle's avatar is; none leaves the blank one.
+						if (m_picURL == "NULL")
+						{
+							tPlayer.Get().SetProfilePic(null);
+							m_state.SetMain((int)eState.Idle);
+						}
+						else if (m_picURL != null)
+						{
+							m_picWWW = new WWW(m_picURL);
+							m_state.IncSub();
+						}
+						break;
+
+					case 3:
+						if (m_picWWW.isDone)
+						{
+							Texture2D texture = null;
+							if (m_picWWW.texture != null)
+							{
+								texture = tUtils.NewTexture();
+								m_picWWW.LoadImageIntoTexture(texture);
+							}
+							tPlayer.Get().SetProfilePic(texture);
+							m_picWWW = null;
+							m_state.SetMain((int)eState.Idle);
 						}
 						break;
 				}
@@ -160,9 +195,18 @@ public class tFacebook : tSocialBase
 		tLog.Log(tLog.eType.Info, "Facebook has no achievements: " + achievementID);
 	}
 
+	/// <summary>
+	/// Asks Facebook for the address of a user's picture; GetPicURL is null until it answers, then the
+	/// address, or "NULL" when the user has none.
+	/// </summary>
 	public override void RequestProfilePicURL(string id)
 	{
-		m_picURL = "NULL";
+		m_picURL = null;
+		FB.API("/" + id + "/picture?redirect=false", HttpMethod.GET, result =>
+		{
+			string url = result.Error == null ? (string)SimpleJSON.JSON.Parse(result.RawResult)["data"]["url"] : null;
+			m_picURL = string.IsNullOrEmpty(url) ? "NULL" : url;
+		});
 	}
 
 	public override string GetPicURL()

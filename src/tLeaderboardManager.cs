@@ -47,6 +47,7 @@ public class tLeaderboardManager : MonoBehaviour
 
 						if( m_loadingEntry != null )
 							m_loadingEntry.m_profilePic = profilePic;
+						m_bHasChanged = true;
 					}
 
 					m_picWWW = null;

@@ -21,6 +21,9 @@ public class Play : IDisposable
 		StandIn.Settings.ParseDataPath = null;
 		StandIn.Settings.SocialPlayerId = player;
 		StandIn.Settings.SocialPlayerName = player.Length > 0 ? "Player " + player : string.Empty;
+		StandIn.Settings.SocialPlayerPicture = null;
+		StandIn.Settings.FacebookDataPath = null;
+		StandIn.Settings.BuildStore = "Google";
 		StandIn.Settings.DeviceLanguage = language;
 		StandIn.Settings.DeviceId = "device-test";
 		Engine.LogWriter = System.Environment.GetEnvironmentVariable("TEST_LOG") == null ? null : System.Console.Out;
@@ -108,7 +111,7 @@ public class Play : IDisposable
 
 	public List<string> Texts()
 	{
-		return Screen().Where(i => !i.Tappable).Select(i => i.Text).ToList();
+		return Screen().Where(i => i.Text != null).Select(i => i.Text).ToList();
 	}
 
 	/// <summary>Whether a text on screen reads so (wrapped lines joined).</summary>
@@ -206,8 +209,8 @@ public static class Steps
 		play.ChooseDifficulty(difficulty);
 	}
 
-	/// <summary>Taps an owned pack in the store, once the help box of a second visit is closed.</summary>
-	public static void TapPack(this Play play, int packID)
+	/// <summary>Waits for the store and closes the help box of a second visit.</summary>
+	public static void CloseStoreHelp(this Play play)
 	{
 		play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
 		play.Wait(1.0f);
@@ -216,6 +219,12 @@ public static class Steps
 			play.Tap("OkButton");
 			play.Wait(1.5f);
 		}
+	}
+
+	/// <summary>Taps an owned pack in the store, once the help box of a second visit is closed.</summary>
+	public static void TapPack(this Play play, int packID)
+	{
+		play.CloseStoreHelp();
 		play.Tap(play.Tappable("PackButton").First(i => i.Object.GetComponent<tButton>().m_ID == packID).Object);
 	}
 

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Host;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -22,6 +24,17 @@ public class SocialTests
 		play.WaitFor(() => tSocialManager.Get().LoginFinished() && tPlayer.Get().GetSocialID() != null && !tMessageBox.Get().gameObject.activeSelf);
 	}
 
+	static string[] ConnectButtons(Play play)
+	{
+		return play.Screen().Where(i => i.Tappable && i.Object.transform.parent.name == "PanelConnect").Select(i => i.Object.name).OrderBy(n => n).ToArray();
+	}
+
+	/// <summary>The hash by which `show` gives a picture of the test's resources.</summary>
+	static string PictureHash(string resource)
+	{
+		return GameHost.Hash(File.ReadAllBytes(Play.Resource(resource)));
+	}
+
 	static UnityEngine.SocialPlatforms.Local Google
 	{
 		get { return GooglePlayGames.PlayGamesPlatform.Activate(); }
@@ -34,7 +47,7 @@ public class SocialTests
 		{
 			OpenSettings(play);
 			Assert.True(play.Shows("Sound: On"));
-			Assert.Equal(new[] { "ButtonAmazon", "ButtonFacebook", "ButtonGoogle" }, play.Screen().Where(i => i.Tappable && i.Object.transform.parent.name == "PanelConnect").Select(i => i.Object.name).OrderBy(n => n));
+			Assert.Equal(new[] { "ButtonFacebook", "ButtonGoogle" }, ConnectButtons(play));
 			play.Tap("ButtonSound");
 			play.WaitFor(() => play.Shows("Sound: Off"));
 
@@ -49,8 +62,8 @@ public class SocialTests
 	{
 		using (Play play = new Play(player: "42").StartAfterTutorial())
 		{
-			string[] buttons = { "ButtonFacebook", "ButtonGoogle", "ButtonAmazon" };
-			tSocialManager.eSocialNetwork[] networks = { tSocialManager.eSocialNetwork.Facebook, tSocialManager.eSocialNetwork.GooglePlus, tSocialManager.eSocialNetwork.GameCircle };
+			string[] buttons = { "ButtonFacebook", "ButtonGoogle" };
+			tSocialManager.eSocialNetwork[] networks = { tSocialManager.eSocialNetwork.Facebook, tSocialManager.eSocialNetwork.GooglePlus };
 			for (int i = 0; i < buttons.Length; i++)
 			{
 				LogIn(play, buttons[i]);
@@ -69,6 +82,25 @@ public class SocialTests
 				play.Tap("ButtonClose");
 				play.Wait(0.5f);
 			}
+		}
+	}
+
+	[Fact]
+	public void TheAmazonBuildSignsInWithGameCircleWithItsAvatarAndShowsItsLeaderboard()
+	{
+		using (Play play = new Play(player: "42"))
+		{
+			StandIn.Settings.BuildStore = "Amazon";
+			StandIn.Settings.SocialPlayerPicture = Play.Resource("StorePics/241.png");
+			play.StartAfterTutorial();
+			OpenSettings(play);
+			Assert.Equal(new[] { "ButtonAmazon", "ButtonFacebook" }, ConnectButtons(play));
+			LogIn(play, "ButtonAmazon");
+			Assert.Equal(tSocialManager.eSocialNetwork.GameCircle, tPlayer.Get().GetLoginMethod());
+			play.WaitFor(() => play.Screen().Any(i => i.Object.name == "ProfilePic" && i.Pictures == PictureHash("StorePics/241.png")));
+
+			play.Tap("ButtonLeaderboard");
+			play.WaitFor(() => GameCircleSocial.Instance.LeaderboardsShown == 1);
 		}
 	}
 
@@ -112,11 +144,20 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void AFacebookPlayersScoreIsReportedGoingToTheStoreAndListedInTheLeaderboard()
+	public void AFacebookPlayersScoreIsReportedGoingToTheStoreAndListedWithTheOtherPlayersAndPictures()
 	{
-		using (Play play = new Play(player: "42").StartAfterTutorial())
+		using (Play play = new Play(player: "42"))
 		{
+			StandIn.Settings.FacebookDataPath = Path.Combine(play.Folder, "facebook");
+			Directory.CreateDirectory(StandIn.Settings.FacebookDataPath);
+			File.Copy(Play.Resource("StorePics/242.png"), Path.Combine(StandIn.Settings.FacebookDataPath, "bo.png"));
+			File.WriteAllText(Path.Combine(StandIn.Settings.FacebookDataPath, "users.json"),
+				"[{\"id\": \"7\", \"name\": \"Ann\", \"score\": 0, \"picture\": \"" + new System.Uri(Play.Resource("StorePics/243.png")).AbsoluteUri + "\"}," +
+				" {\"id\": \"8\", \"name\": \"Bo\", \"score\": 3, \"picture\": \"bo.png\"}]");
+			StandIn.Settings.SocialPlayerPicture = Play.Resource("StorePics/241.png");
+			play.StartAfterTutorial();
 			LogIn(play, "ButtonFacebook");
+			play.WaitFor(() => play.Screen().Any(i => i.Object.name == "ProfilePic" && i.Pictures == PictureHash("StorePics/241.png")));
 			play.Tap("ButtonClose");
 			play.OpenPack(236, 0);
 			play.MatchPair();
@@ -124,10 +165,20 @@ public class SocialTests
 			play.WaitFor(() => Facebook.Unity.FB.Scores.ContainsKey("42"));
 			Assert.Equal(1, Facebook.Unity.FB.Scores["42"]);
 
-			play.WaitFor(() => play.Scene == "PackStore");
+			play.CloseStoreHelp();
 			tTopPanel.Get().ShowLeaderboard();
-			play.WaitFor(() => play.Shows("Leaderboard") && play.Shows("Player 42"));
-			Assert.Contains("1.", play.Texts());
+			// Three cards by score, each with its player's picture; the player's own card is marked.
+			play.WaitFor(() => play.Screen().Count(i => i.Pictures.Length > 0 && i.Object.name == "Pic") == 3);
+			string[] order = { "Bo", "Player 42", "Ann" };
+			string[] pictures = { "StorePics/242.png", "StorePics/241.png", "StorePics/243.png" };
+			List<GameHost.Item> pics = play.Screen().Where(i => i.Pictures.Length > 0 && i.Object.name == "Pic").ToList();
+			for (int i = 0; i < 3; i++)
+			{
+				tLeaderboardCard card = pics[i].Object.transform.parent.GetComponent<tLeaderboardCard>();
+				Assert.Equal(order[i], card.m_nameText.GetComponent<TextMesh>().text);
+				Assert.Equal(PictureHash(pictures[i]), pics[i].Pictures);
+				Assert.Equal(i == 1, card.m_background.activeSelf);
+			}
 		}
 	}
 

@@ -1,8 +1,12 @@
 // Stand-in for the Facebook SDK calls that tFacebook makes: init, log-in (the settings' local player;
-// an empty setting fails), log-out, a few Graph API paths (/me, /me/scores, /app/scores) and link
-// sharing. Scores and shares are recorded; every answer comes on a later frame.
+// an empty setting fails), log-out, a few Graph API paths (/me, /me/scores, /app/scores,
+// /{id}/picture) and link sharing. Scores and shares are recorded; every answer comes on a later frame.
+// The app's users (id, name, score, picture) are kept in FACEBOOK_DATA_DIR/users.json when that
+// setting names a folder, so scores last across starts and other players can be given; else in memory.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -51,9 +55,10 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		/// <summary>The stand-in's record: scores by user id, names by user id, and the links shared.</summary>
+		/// <summary>The stand-in's record: scores, names and picture addresses by user id, and the links shared.</summary>
 		public static readonly Dictionary<string, int> Scores = new Dictionary<string, int>();
 		public static readonly Dictionary<string, string> Names = new Dictionary<string, string>();
+		public static readonly Dictionary<string, string> Pictures = new Dictionary<string, string>();
 		public static readonly List<string> Shared = new List<string>();
 
 		public static bool IsInitialized { get; private set; }
@@ -86,6 +91,12 @@ namespace Facebook.Unity
 				{
 					AccessToken.CurrentAccessToken = new AccessToken { UserId = id };
 					Names[id] = StandIn.Settings.SocialPlayerName;
+					Pictures.Remove(id);
+					if (StandIn.Settings.PlayerPictureAddress != null)
+					{
+						Pictures[id] = StandIn.Settings.PlayerPictureAddress;
+					}
+					Save();
 					result.AccessToken = AccessToken.CurrentAccessToken;
 				}
 				callback(result);
@@ -98,7 +109,8 @@ namespace Facebook.Unity
 		}
 
 		/// <summary>/me gives the user's id and name; /me/scores (POST, formData "score") keeps the user's
-		/// score; /app/scores lists every score kept, highest first.</summary>
+		/// score; /app/scores lists every score kept, highest first; /{id}/picture (or /me/picture) gives
+		/// the address of the user's picture as data.url, none with data.is_silhouette.</summary>
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
 		{
 			Engine.Later(() =>
@@ -116,7 +128,27 @@ namespace Facebook.Unity
 				else if (query == "/me/scores" && method == HttpMethod.POST)
 				{
 					Scores[me] = int.Parse(formData["score"]);
+					Save();
 					result.RawResult = "{\"success\": true}";
+				}
+				else if (query.StartsWith("/") && query.Split('?')[0].EndsWith("/picture"))
+				{
+					string user = query.Substring(1, query.IndexOf("/picture") - 1);
+					user = user == "me" ? me : user;
+					string picture;
+					if (!Names.ContainsKey(user))
+					{
+						result.Error = "Unknown user " + user;
+					}
+					else if (Pictures.TryGetValue(user, out picture))
+					{
+						string url = StandIn.Settings.PictureAddress(picture, StandIn.Settings.FacebookDataPath ?? Directory.GetCurrentDirectory());
+						result.RawResult = new JsonObject { ["data"] = new JsonObject { ["url"] = url, ["is_silhouette"] = false } }.ToJsonString();
+					}
+					else
+					{
+						result.RawResult = "{\"data\": {\"is_silhouette\": true}}";
+					}
 				}
 				else if (query == "/app/scores")
 				{
@@ -167,9 +199,63 @@ namespace Facebook.Unity
 		{
 			Scores.Clear();
 			Names.Clear();
+			Pictures.Clear();
 			Shared.Clear();
 			IsInitialized = false;
 			AccessToken.CurrentAccessToken = null;
+			Load();
+		}
+
+		static string UsersFile
+		{
+			get { return StandIn.Settings.FacebookDataPath == null ? null : Path.Combine(StandIn.Settings.FacebookDataPath, "users.json"); }
+		}
+
+		// users.json: an array of the app's users, {"id", "name", "score" (once one is posted), "picture"
+		// (a PNG file in the folder or an address)}.
+		static void Load()
+		{
+			if (UsersFile == null || !File.Exists(UsersFile))
+			{
+				return;
+			}
+			foreach (JsonNode user in JsonNode.Parse(File.ReadAllText(UsersFile)).AsArray())
+			{
+				string id = (string)user["id"];
+				Names[id] = (string)user["name"];
+				if (user["score"] != null)
+				{
+					Scores[id] = (int)user["score"];
+				}
+				if (user["picture"] != null)
+				{
+					Pictures[id] = (string)user["picture"];
+				}
+			}
+		}
+
+		static void Save()
+		{
+			if (UsersFile == null)
+			{
+				return;
+			}
+			JsonArray users = new JsonArray();
+			foreach (KeyValuePair<string, string> name in Names)
+			{
+				JsonObject user = new JsonObject { ["id"] = name.Key, ["name"] = name.Value };
+				if (Scores.ContainsKey(name.Key))
+				{
+					user["score"] = Scores[name.Key];
+				}
+				if (Pictures.ContainsKey(name.Key))
+				{
+					user["picture"] = Pictures[name.Key];
+				}
+				users.Add(user);
+			}
+			Directory.CreateDirectory(StandIn.Settings.FacebookDataPath);
+			File.WriteAllText(UsersFile, users.ToJsonString(new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for GameCircle's AGSPlayerClient and its responses: RequestLocalPlayer answers on a later frame
-// with the signed-in player (alias = name, playerId = id, no avatar) or an error response when nobody is
-// signed in. Sign-in fires OnSignedInStateChangedEvent(true); the friends events are never fired.
+// with the signed-in player (alias = name, playerId = id, avatarUrl = the settings' picture address, if any)
+// or an error response when nobody is signed in. Sign-in fires OnSignedInStateChangedEvent(true); the
+// friends events are never fired.
 using System;
 
 public class AGSPlayer
@@ -59,7 +60,7 @@ public static class AGSPlayerClient
 			AGSRequestPlayerResponse response;
 			if (AGSClient.IsServiceReady() && user.authenticated)
 			{
-				response = new AGSRequestPlayerResponse(new AGSPlayer(user.userName, user.id, null), null);
+				response = new AGSRequestPlayerResponse(new AGSPlayer(user.userName, user.id, StandIn.Settings.PlayerPictureAddress), null);
 			}
 			else
 			{

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Social API and its default local platform: the local player that the settings
-// name signs in (an empty setting fails); scores and achievements are recorded and answered.
+// name signs in (an empty setting fails), with the settings' picture as its image; scores and
+// achievements are recorded and answered.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -73,14 +74,16 @@ namespace UnityEngine.SocialPlatforms
 	{
 		string m_id = string.Empty;
 		string m_name = string.Empty;
+		Texture2D m_image;
 		bool m_authenticated;
 
 		public string userName { get { return m_name; } }
 		public string id { get { return m_id; } }
-		public Texture2D image { get { return null; } }
+		public Texture2D image { get { return m_image; } }
 		public bool authenticated { get { return m_authenticated; } }
 
-		/// <summary>Answers on the next frame: signed in as the settings' local player, or failed.</summary>
+		/// <summary>Answers on the next frame: signed in as the settings' local player, with the settings'
+		/// picture loaded (if any), or failed.</summary>
 		public void Authenticate(Action<bool> callback)
 		{
 			Engine.Later(() =>
@@ -88,11 +91,26 @@ namespace UnityEngine.SocialPlatforms
 				m_id = StandIn.Settings.SocialPlayerId;
 				m_name = StandIn.Settings.SocialPlayerName;
 				m_authenticated = !string.IsNullOrEmpty(m_id);
+				m_image = m_authenticated ? LoadPicture(StandIn.Settings.PlayerPictureAddress) : null;
 				if (callback != null)
 				{
 					callback(m_authenticated);
 				}
 			});
+		}
+
+		static Texture2D LoadPicture(string address)
+		{
+			if (address == null)
+			{
+				return null;
+			}
+			WWW www = new WWW(address);
+			while (!www.isDone)
+			{
+				System.Threading.Thread.Sleep(1);
+			}
+			return www.texture;
 		}
 	}
 

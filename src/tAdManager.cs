@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Decides when tMoPub shows ads, from the ad settings the server config gives tPlayerGame, and
 /// makes the offers that go with ads: rate the app, the coin booster and remove ads. The banner
-/// comes up in the game and stays in the store; interstitials come on the triggers at the frequency the day since install
-/// allows; no-ads stops them all.
+/// comes up in the game and stays in the store; interstitials come on the triggers at the frequency
+/// the day since install allows; no-ads stops them all.
 /// </summary>
 public class tAdManager : MonoBehaviour
 {

@@ -131,9 +131,9 @@ namespace Facebook.Unity
 					Save();
 					result.RawResult = "{\"success\": true}";
 				}
-				else if (query.StartsWith("/") && query.Split('?')[0].EndsWith("/picture"))
+				else if (query.Split('?')[0].EndsWith("/picture"))
 				{
-					string user = query.Substring(1, query.IndexOf("/picture") - 1);
+					string user = query.Split('/')[1];
 					user = user == "me" ? me : user;
 					string picture;
 					if (!Names.ContainsKey(user))

@@ -315,11 +315,6 @@ namespace UnityEngine
 
 		public void Play(string stateName)
 		{
-			Enter(stateName);
-		}
-
-		void Enter(string stateName)
-		{
 			m_state = stateName;
 			Vector3 place;
 			if (m_places.TryGetValue(stateName, out place))
@@ -334,7 +329,7 @@ namespace UnityEngine
 			{
 				m_triggers.Add(name);
 			}
-			Enter(name);
+			Play(name);
 		}
 
 		public void ResetTrigger(string name)

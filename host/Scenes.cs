@@ -309,6 +309,8 @@ namespace Host
 			tMessageBox box = boxObj.AddComponent<tMessageBox>();
 			boxObj.AddComponent<Animator>();
 			Transform t = boxObj.transform;
+			// The box is modal: a backdrop over the whole screen, behind its panel, takes the taps around it.
+			Panel("Backdrop", t, 0, 0, -13.5f, 11.3f, 20.0f, "Backdrop");
 			Panel("Panel", t, 0, 0, -14.0f, 9.0f, 8.0f, "Dialog");
 			box.m_title = Text("Title", t, 0, 2.8f, -15.0f, null, 0.5f);
 			box.m_description = Text("Description", t, 0, 0.6f, -15.0f, null, 0.35f, 8.0f);

@@ -35,7 +35,7 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void TheStoreShowsItsRowsByColumnTheOwnedRowTheTutorialThenTheHelpBox()
+	public void TheStoreShowsItsRowsByColumnTheOwnedRowTheTutorialThenTheHelpBoxWhichTakesTheTapsBehindIt()
 	{
 		using (Play play = new Play().StartAfterTutorial())
 		{
@@ -50,10 +50,18 @@ public class StoreTests
 			play.OpenPack(236, 0);
 			play.Tap("ButtonStore");
 			play.WaitFor(() => play.Scene == "PackStore" && play.Shows("Get new packs with your coins. Packs you own are at the bottom."));
+			play.Wait(1.0f);
+			Assert.Equal(new[] { "OkButton" }, play.Screen().Where(i => i.Tappable).Select(i => i.Object.name));
+			play.Tap(UnityEngine.Object.FindObjectsOfType(typeof(tButton)).OfType<tButton>().First(b => b.name == "PackButton").gameObject);
+			play.Wait(1.0f);
+			Assert.Equal("PackStore", play.Scene);
 			play.Tap("OkButton");
 			play.Wait(1.5f);
 			Assert.False(play.Shows("Get new packs with your coins. Packs you own are at the bottom."));
 			Assert.False(play.Shows("Tap a pack to see what is in it."));
+			play.TapPack(237);
+			play.WaitFor(() => play.Tappable("ButtonSize").Count == 4);
+			Assert.Empty(play.Tappable("OkButton"));
 		}
 	}
 

@@ -307,7 +307,8 @@ namespace Host
 		{
 			GameObject boxObj = Obj("MessageBox", parent, 0, 0, 0);
 			tMessageBox box = boxObj.AddComponent<tMessageBox>();
-			boxObj.AddComponent<Animator>();
+			// SlideOff leaves the box below the screen while it waits to hide; Open centres it again.
+			boxObj.AddComponent<Animator>().Place("SlideOff", new Vector3(0, -30.0f, 0));
 			Transform t = boxObj.transform;
 			// The box is modal: a backdrop over the whole screen, behind its panel, takes the taps around it.
 			Panel("Backdrop", t, 0, 0, -13.5f, 11.3f, 20.0f, "Backdrop");

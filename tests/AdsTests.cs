@@ -64,8 +64,7 @@ public class AdsTests
 			Assert.Equal(0, MoPubAndroid.InterstitialsShown);
 
 			play.Tap("ButtonStore");
-			play.WaitFor(() => play.Scene == "PackStore");
-			play.Wait(2.0f);
+			play.CloseStoreHelp();
 			Assert.Equal(0, MoPubAndroid.InterstitialsShown);
 
 			// The second trigger, with enough play since, shows one: here closing the coin dialog.

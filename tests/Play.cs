@@ -212,7 +212,7 @@ public static class Steps
 	/// <summary>Waits for the store and closes the help box of a second visit.</summary>
 	public static void CloseStoreHelp(this Play play)
 	{
-		play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("PackButton").Count > 0);
+		play.WaitFor(() => play.Scene == "PackStore" && (play.Tappable("PackButton").Count > 0 || play.Tappable("OkButton").Count > 0));
 		play.Wait(1.0f);
 		if (play.Tappable("OkButton").Count > 0)
 		{

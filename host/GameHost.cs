@@ -110,7 +110,7 @@ namespace Host
 					if (text != null && !string.IsNullOrEmpty(text.text) && (r == null || r.enabled))
 					{
 						// A text drawn in another font than the plain one (the player's own leaderboard card) says so.
-						string font = r != null && r.sharedMaterial != null ? r.sharedMaterial.name.Replace(" (Instance)", string.Empty) : "Font";
+						string font = r != null && r.sharedMaterial != null ? Name(r.sharedMaterial) : "Font";
 						items.Add(new Item { Object = go, Text = text.text, ScreenPos = screen, Materials = font == "Font" ? string.Empty : font });
 					}
 					BoxCollider box = go.GetComponent<BoxCollider>();
@@ -123,10 +123,10 @@ namespace Host
 					else if (text == null && r != null && r.enabled && r.sharedMaterial != null && !InButton(go))
 					{
 						// A picture drawn outside the buttons (a player's picture).
-						Texture2D tex = r.sharedMaterial.mainTexture as Texture2D;
-						if (tex != null && tex.GetRawTextureData().Length > 0)
+						string picture = Picture(r.sharedMaterial);
+						if (picture != null)
 						{
-							items.Add(new Item { Object = go, Pictures = Hash(tex.GetRawTextureData()), ScreenPos = screen });
+							items.Add(new Item { Object = go, Pictures = picture, ScreenPos = screen });
 						}
 					}
 				}
@@ -186,17 +186,30 @@ namespace Host
 			if (r != null && r.enabled && r.sharedMaterial != null && go.GetComponent<TextMesh>() == null)
 			{
 				Material m = r.sharedMaterial;
-				item.Materials += (item.Materials.Length > 0 ? "," : string.Empty) + m.name.Replace(" (Instance)", string.Empty);
-				Texture2D tex = m.mainTexture as Texture2D;
-				if (tex != null && tex.GetRawTextureData().Length > 0)
+				item.Materials += (item.Materials.Length > 0 ? "," : string.Empty) + Name(m);
+				string picture = Picture(m);
+				if (picture != null)
 				{
-					item.Pictures += (item.Pictures.Length > 0 ? "," : string.Empty) + Hash(tex.GetRawTextureData());
+					item.Pictures += (item.Pictures.Length > 0 ? "," : string.Empty) + picture;
 				}
 			}
 			for (int i = 0; i < go.transform.childCount; i++)
 			{
 				Describe(go.transform.GetChild(i).gameObject, item, false);
 			}
+		}
+
+		static string Name(Material m)
+		{
+			return m.name.Replace(" (Instance)", string.Empty);
+		}
+
+		/// <summary>The hash of the image a material draws; null for none.</summary>
+		static string Picture(Material m)
+		{
+			Texture2D tex = m.mainTexture as Texture2D;
+			byte[] data = tex != null ? tex.GetRawTextureData() : null;
+			return data != null && data.Length > 0 ? Hash(data) : null;
 		}
 
 		public static string Hash(byte[] data)

@@ -580,10 +580,11 @@ namespace Host
 			for (int i = 0; i < 3; i++)
 			{
 				// Off screen, where "AnimOff" leaves a button, until "AnimOn" brings it up.
-				tButton button = Button(names[i], go.transform, -3.5f + 3.5f * i, -3.0f, 0, 3.0f, 1.6f, "HintButton", names[i]);
+				float x = -3.5f + 3.5f * i;
+				tButton button = Button(names[i], go.transform, x, -3.0f, 0, 3.0f, 1.6f, "HintButton", names[i]);
 				hints.m_animators[i] = button.gameObject.AddComponent<Animator>();
-				hints.m_animators[i].Place("AnimOn", new Vector3(-3.5f + 3.5f * i, 0, 0));
-				hints.m_animators[i].Place("AnimOff", new Vector3(-3.5f + 3.5f * i, -3.0f, 0));
+				hints.m_animators[i].Place("AnimOn", new Vector3(x, 0, 0));
+				hints.m_animators[i].Place("AnimOff", new Vector3(x, -3.0f, 0));
 			}
 			hints.m_pairButtonIcon = Quad("PairIcon", hints.m_animators[2].transform, 1.2f, 0.6f, -0.1f, 0.5f, 0.5f, "PairIcon");
 		}

@@ -250,8 +250,7 @@ namespace Host
 
 		void Press(GameObject target, int frames)
 		{
-			Vector3 pos = Camera.main.WorldToScreenPoint(target.transform.position);
-			pos.z = 0;
+			Vector3 pos = PressPoint(target);
 			for (int i = 0; i < frames; i++)
 			{
 				Input.SetPointer(true, pos);
@@ -259,6 +258,41 @@ namespace Host
 			}
 			Input.SetPointer(false, pos);
 			Frame();
+		}
+
+		// Where the finger goes down on an object: its centre where the camera's ray meets the object's own
+		// collider first, else the middle of a quarter of the collider, else a point near a corner, that
+		// shows (a tile a layer up may reach over the centre of a free tile); covered all over, its centre.
+		static Vector3 PressPoint(GameObject target)
+		{
+			Camera cam = Camera.main;
+			Vector3 centre = cam.WorldToScreenPoint(target.transform.position);
+			centre.z = 0;
+			BoxCollider box = target.GetComponent<BoxCollider>();
+			if (box == null)
+			{
+				return centre;
+			}
+			Vector3 half = Vector3.Scale(box.size, box.transform.lossyScale) * 0.5f;
+			List<Vector3> points = new List<Vector3> { target.transform.position };
+			foreach (float reach in new[] { 0.5f, 0.9f })
+			{
+				foreach (Vector2 corner in new[] { new Vector2(-1, 1), new Vector2(1, 1), new Vector2(-1, -1), new Vector2(1, -1) })
+				{
+					points.Add(target.transform.position + new Vector3(corner.x * half.x, corner.y * half.y, 0) * reach);
+				}
+			}
+			foreach (Vector3 point in points)
+			{
+				Vector3 pos = cam.WorldToScreenPoint(point);
+				pos.z = 0;
+				RaycastHit hit;
+				if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, 1500.0f, cam.cullingMask) && hit.collider == box)
+				{
+					return pos;
+				}
+			}
+			return centre;
 		}
 
 		// The commands that are not taps let a third of a second pass, for their effect to show.

@@ -91,14 +91,39 @@ public class PuzzleTests
 		}
 	}
 
-	// Whether a tile of a layer above lies over this one (its centre would take the tap).
+	[Fact]
+	public void AFreeTileWhoseMiddleATileOfAHigherLayerReachesIsSelectedByATapOnWhatShowsOfIt()
+	{
+		using (Play play = new Play().StartAfterTutorial())
+		{
+			play.OpenPack(236, 3);
+			play.Host.Gui("Debug Buttons");
+			for (int i = 0; i < 8; i++)
+			{
+				play.Tap("ButtonLevelRight");
+				play.WaitForPuzzle();
+			}
+			GameHost.Item overlapped;
+			while ((overlapped = play.Tiles().FirstOrDefault(t => Play.Free(t) && Covered(t, play.Tiles()))) == null)
+			{
+				play.MatchPair();
+			}
+
+			play.Tap(overlapped.Object);
+			Assert.Equal(overlapped.Object.GetComponent<tTileObj>().GetID(), tGridControl.Get().GetSelectedTileID());
+		}
+	}
+
+	// Whether a tile of a layer above reaches over this one's centre (it would take a tap there).
 	static bool Covered(GameHost.Item tile, List<GameHost.Item> tiles)
 	{
-		tIVector3 p = tile.Object.GetComponent<tTileObj>().GetIPos();
+		Vector3 p = tile.Object.transform.position;
 		return tiles.Any(o =>
 		{
-			tIVector3 q = o.Object.GetComponent<tTileObj>().GetIPos();
-			return q.z > p.z && System.Math.Abs(q.x - p.x) < 2 && System.Math.Abs(q.y - p.y) < 3;
+			Vector3 q = o.Object.transform.position;
+			Vector3 half = Vector3.Scale(o.Object.GetComponent<BoxCollider>().size, o.Object.transform.lossyScale) * 0.5f;
+			return o.Object.GetComponent<tTileObj>().GetIPos().z > tile.Object.GetComponent<tTileObj>().GetIPos().z &&
+				System.Math.Abs(q.x - p.x) <= half.x && System.Math.Abs(q.y - p.y) <= half.y;
 		});
 	}
 

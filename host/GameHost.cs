@@ -274,18 +274,18 @@ namespace Host
 				return centre;
 			}
 			Vector3 half = Vector3.Scale(box.size, box.transform.lossyScale) * 0.5f;
-			List<Vector3> points = new List<Vector3> { target.transform.position };
+			List<Vector3> points = new List<Vector3> { centre };
 			foreach (float reach in new[] { 0.5f, 0.9f })
 			{
 				foreach (Vector2 corner in new[] { new Vector2(-1, 1), new Vector2(1, 1), new Vector2(-1, -1), new Vector2(1, -1) })
 				{
-					points.Add(target.transform.position + new Vector3(corner.x * half.x, corner.y * half.y, 0) * reach);
+					Vector3 point = cam.WorldToScreenPoint(target.transform.position + new Vector3(corner.x * half.x, corner.y * half.y, 0) * reach);
+					point.z = 0;
+					points.Add(point);
 				}
 			}
-			foreach (Vector3 point in points)
+			foreach (Vector3 pos in points)
 			{
-				Vector3 pos = cam.WorldToScreenPoint(point);
-				pos.z = 0;
 				RaycastHit hit;
 				if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, 1500.0f, cam.cullingMask) && hit.collider == box)
 				{

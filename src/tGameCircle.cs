@@ -162,11 +162,10 @@ public class tGameCircle : tSocialBase
 								Texture2D texture = tUtils.NewTexture();
 								m_profilePicWWW.LoadImageIntoTexture(texture);
 								tPlayer.Get().SetProfilePic(texture);
-
-								m_state.SetMain((int) eState.Idle);
 							}
 
 							m_profilePicWWW = null;
+							m_state.SetMain((int) eState.Idle);
 						}
 					}
 					break;

@@ -27,11 +27,17 @@ public class tLeaderboardManager : MonoBehaviour
 					string pictureURL = tSocialManager.Get().GetPicURL();
 					if( pictureURL != null )
 					{
+						// The entry keeps its answer, so it is asked for once; "NULL" (no picture) moves on.
+						m_loadingEntry.m_pictureURL = pictureURL;
 						if( pictureURL != "NULL" )
 						{
 							m_picWWW = new WWW( pictureURL );
 
 							m_state.SetMain( (int)eState.LoadingPic );
+						}
+						else
+						{
+							m_state.SetMain( (int)eState.Open );
 						}
 					}
 				}
@@ -123,7 +129,7 @@ public class tLeaderboardManager : MonoBehaviour
 		{
 			tLeaderboardEntry entry = m_entries[i];
 
-			if( entry.m_profilePic == null )
+			if( entry.m_profilePic == null && entry.m_pictureURL == null )
 			{
 				m_loadingEntry = entry;
 

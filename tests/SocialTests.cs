@@ -105,6 +105,19 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void AGameCircleAvatarThatGivesNoPictureStillEndsTheLogIn()
+	{
+		using (Play play = new Play(player: "42"))
+		{
+			StandIn.Settings.BuildStore = "Amazon";
+			StandIn.Settings.SocialPlayerPicture = Path.Combine(play.Folder, "missing.png");
+			play.StartAfterTutorial();
+			LogIn(play, "ButtonAmazon");
+			Assert.Equal(tSocialManager.eSocialNetwork.GameCircle, tPlayer.Get().GetLoginMethod());
+		}
+	}
+
+	[Fact]
 	public void WithoutALocalPlayerLoggingInFails()
 	{
 		using (Play play = new Play().StartAfterTutorial())
@@ -153,7 +166,7 @@ public class SocialTests
 			File.Copy(Play.Resource("StorePics/242.png"), Path.Combine(StandIn.Settings.FacebookDataPath, "bo.png"));
 			File.WriteAllText(Path.Combine(StandIn.Settings.FacebookDataPath, "users.json"),
 				"[{\"id\": \"7\", \"name\": \"Ann\", \"score\": 0, \"picture\": \"" + new System.Uri(Play.Resource("StorePics/243.png")).AbsoluteUri + "\"}," +
-				" {\"id\": \"8\", \"name\": \"Bo\", \"score\": 3, \"picture\": \"bo.png\"}]");
+				" {\"id\": \"8\", \"name\": \"Bo\", \"score\": 3, \"picture\": \"bo.png\"}, {\"id\": \"9\", \"name\": \"Cy\", \"score\": 5}]");
 			StandIn.Settings.SocialPlayerPicture = Play.Resource("StorePics/241.png");
 			play.StartAfterTutorial();
 			LogIn(play, "ButtonFacebook");
@@ -167,7 +180,8 @@ public class SocialTests
 
 			play.CloseStoreHelp();
 			tTopPanel.Get().ShowLeaderboard();
-			// Three cards by score, each with its player's picture; the player's own card is marked.
+			// Four cards by score; Cy, at the top, has no picture, and each one below still gets its
+			// player's picture; the player's own card is marked.
 			play.WaitFor(() => play.Screen().Count(i => i.Pictures.Length > 0 && i.Object.name == "Pic") == 3);
 			string[] order = { "Bo", "Player 42", "Ann" };
 			string[] pictures = { "StorePics/242.png", "StorePics/241.png", "StorePics/243.png" };

@@ -286,7 +286,8 @@ public class tColorManager : MonoBehaviour
 
 		query.FindAsync().ContinueWith( ( task ) => 
 		{
-			IEnumerable<ParseObject> results =  task.Result;
+			// A failed query (offline) finds no entry.
+			IEnumerable<ParseObject> results = ( task.IsFaulted || task.IsCanceled ) ? new ParseObject[0] : task.Result;
 			// If several entries match the app name, the last one returned is used.
 			foreach ( ParseObject result in results )
 			{

@@ -215,6 +215,10 @@ public class StoreTests
 			play.WaitFor(() => play.Scene == "PackStore");
 			topBar = tColorManager.Get().m_materials.First(m => m.m_eColor == tColorManager.eColors.StoreTopBarBG);
 			Assert.Equal(new Color(1, 0, 0, 1).ToString(), topBar.m_material.GetColor("_Color").ToString());
+			// The cloud load (2 s into the store) fails offline and ends, so a save asked for then still runs.
+			play.Wait(3.0f);
+			tColorManager.Get().m_bSaveToParse = true;
+			play.WaitFor(() => !tColorManager.Get().m_bSaveToParse);
 		}
 	}
 }

@@ -344,6 +344,7 @@ namespace Host
 			tProjectSettings settings = Obj("ProjectSettings", t, 0, 0).AddComponent<tProjectSettings>();
 			settings.m_platform = amazon ? tProjectSettings.ePlatform.Amazon : tProjectSettings.ePlatform.Google;
 			settings.m_iapSkuPrefixAndroid = "com.example.tilematch";
+			settings.m_parseUserPassword = "PARSE_USER_PASSWORD";
 			settings.m_googleLeaderboardID = "leaderboard_score";
 			settings.m_gameCircleLeaderboardID = "amazon_leaderboard_score";
 			settings.m_MoPub_BannerAndroidPhone = "banner-phone";

@@ -480,7 +480,7 @@ public class tPlayer : MonoBehaviour
                     m_parseState++;
                     try
                     {
-                        ParseUser.LogInAsync(m_parseID, "PARSE_USER_PASSWORD").ContinueWith(t =>
+                        ParseUser.LogInAsync(m_parseID, tProjectSettings.Get().m_parseUserPassword).ContinueWith(t =>
                         {
                             if (t.IsFaulted || t.IsCanceled)
                             {
@@ -509,7 +509,7 @@ public class tPlayer : MonoBehaviour
                 {
                     m_parseUser = new ParseUser();
                     m_parseUser.Username = m_parseID;
-                    m_parseUser.Password = "PARSE_USER_PASSWORD";
+                    m_parseUser.Password = tProjectSettings.Get().m_parseUserPassword;
                     m_parseState++;
                     try
                     {

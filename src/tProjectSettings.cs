@@ -16,6 +16,7 @@ public class tProjectSettings : MonoBehaviour
 	public string		m_iapSkuPrefixAndroid = string.Empty;
 	public string		m_iapSkuPrefixIOS = string.Empty;
 	public string		m_publicKey = string.Empty;
+	public string		m_parseUserPassword = string.Empty;		// The device's Parse user (named by the device id) logs in with it.
 
 	public string		m_contactUsSubject = string.Empty;
 

@@ -137,6 +137,8 @@ public class AdManagerScript : MonoBehaviour
 		//        your updated game to the store.
 		public string GetMoPubInterstitialUnitID ()
 		{
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
+						return IsTablet () ? _interstitialAdUnitIdIOSTablet : _interstitialAdUnitIdIOSPhone;
 				if (IsTablet ())
 						return _interstitialAdUnitIdAndroidTablet;
 				else
@@ -144,6 +146,8 @@ public class AdManagerScript : MonoBehaviour
 		}
 		public string GetMoPubBannerUnitID ()
 		{
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
+						return IsTablet () ? _bannerAdUnitIdIOSTablet : _bannerAdUnitIdIOSPhone;
 				if (IsTablet ())
 						return _bannerAdUnitIdAndroidTablet;
 				else
@@ -152,11 +156,15 @@ public class AdManagerScript : MonoBehaviour
 		
 		public string GetMoPubVideoUnitID ()
 		{
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
+						return _interstitialVideoAdUnitIdIOS;
 				return _interstitialVideoAdUnitIdAndroid;
 		}
 		
 		public string GetMoPubRewardedVideoUnitID ()
 		{
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
+						return _rewardedVideoAdUnitIdIOS;
 				return _rewardedVideoAdUnitIdAndroid;
 		}
 		
@@ -263,6 +271,9 @@ public class AdManagerScript : MonoBehaviour
 		{
 				if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 				{
+						// An unknown dpi (0) counts as a phone.
+						if(Screen.dpi == 0)
+							return false;
 						float screenWidth = Screen.width / Screen.dpi;
 						float screenHeight = Screen.height / Screen.dpi;
 						double size = Mathf.Sqrt(Mathf.Pow(screenWidth, 2) + Mathf.Pow(screenHeight, 2));

@@ -406,6 +406,9 @@ public class tMoPub : MonoBehaviour
 	private bool IsPhone()
 	{
 		float dpi 	= Screen.dpi;
+		// An unknown dpi (0) counts as a phone.
+		if ( dpi == 0.0f )
+			return true;
 		float dens	= dpi / 160.0f;
 	
 		float density = Screen.width / dens;
@@ -422,6 +425,9 @@ public class tMoPub : MonoBehaviour
 	private bool IsPhoneBanner()
 	{
 		float dpi 	= Screen.dpi;
+		// An unknown dpi (0) counts as a phone.
+		if ( dpi == 0.0f )
+			return true;
 		float dens	= dpi / 160.0f;
 	
 		float density = Screen.width / dens;
@@ -526,6 +532,11 @@ public class tMoPub : MonoBehaviour
 		m_failedCount ++;
 		
 		tLog.Log( tLog.eType.Adverts, "MP: onInterstitialFailedEvent");
+
+		if ( m_interstitialState.GetMain() == (int)eAdState.Caching )
+		{
+			m_interstitialState.SetMain( (int)eAdState.FailedLoad );
+		}
 	}
 
 

@@ -8,10 +8,16 @@ public class TwitterSNSTest : MonoBehaviour
 {
 	/// <summary>
 	/// Three columns plus four 10-pixel gaps fit the shorter screen side. For example, 640 gives
-	/// (640 - 40) / 3 = 200. This is computed once, when the component is created.
+	/// (640 - 40) / 3 = 200. This is computed once, when the component wakes (Unity does not let a
+	/// constructor read the screen).
 	/// </summary>
-	private float _buttonWidth = (Mathf.Min(Screen.height, Screen.width) - 40.0f) / 3.0f;
+	private float _buttonWidth;
 	private float _buttonHeight = 60;
+
+	void Awake()
+	{
+		_buttonWidth = (Mathf.Min(Screen.height, Screen.width) - 40.0f) / 3.0f;
+	}
 	
 	void OnGUI()
 	{
@@ -69,8 +75,13 @@ public class TwitterSNSTest : MonoBehaviour
 	private IEnumerator LoadImageFromWeb(string url)
 	{
 		WWW www = new WWW(url);	
-		// The image is posted only after the download has finished.
+		// The image is posted only after the download has finished, and only when it succeeded.
 		yield return www;
+		if (www.error != null)
+		{
+			Debug.Log("Image download failed: " + www.error);
+			yield break;
+		}
 		
 		byte[] imgBytes = www.bytes;
 		TwitterSNS.Instance().PostImage(imgBytes, "Image description");

@@ -107,7 +107,7 @@ public class tLevelManager : MonoBehaviour
             if (m_bExternalLevels)
             {
                 string packFileName = Application.persistentDataPath + "/Levels/" + m_levelName + ".txt";
-                text = System.IO.File.ReadAllText(packFileName);
+                text = System.IO.File.Exists(packFileName) ? System.IO.File.ReadAllText(packFileName) : null;
                 bFailed = (text == null);
             } else
             {

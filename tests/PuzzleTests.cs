@@ -227,6 +227,20 @@ public class PuzzleTests
 	}
 
 	[Fact]
+	public void ALevelListInTheDataFolderSkipsALevelWhoseFileIsMissing()
+	{
+		using (Play play = new Play())
+		{
+			string levels = System.IO.Path.Combine(play.Folder, "data", "Levels");
+			System.IO.Directory.CreateDirectory(levels);
+			System.IO.File.Copy(Play.Resource("Levels/Cross.txt"), System.IO.Path.Combine(levels, "Cross.txt"));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(levels, "_level_list.txt"), string.Concat(Enumerable.Repeat("0,Gone\n", 99)) + "0,Cross\n");
+			play.StartAfterTutorial().OpenPack(236, 0);
+			Assert.Equal("Cross", tLevelManager.Get().GetLevelName());
+		}
+	}
+
+	[Fact]
 	public void BackDuringPlayGoesToTheStore()
 	{
 		using (Play play = new Play().StartAfterTutorial())

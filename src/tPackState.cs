@@ -175,6 +175,7 @@ public class tPackState
             packString += "\n";
         }
 
+        packString += "]\n"; // end tiles
         packString += "}\n"; // end of pack state
 
         m_json = packString;

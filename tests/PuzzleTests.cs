@@ -210,6 +210,7 @@ public class PuzzleTests
 			play.MatchPair();
 			play.Host.Pause();
 			List<string> before = play.Tiles().Select(Describe).OrderBy(s => s).ToList();
+			System.Text.Json.JsonDocument.Parse(tPlayerGame.Get().GetCurrentPackState().GetJSON()).Dispose();
 
 			play.Start();
 			play.TapPack(237);

@@ -104,6 +104,7 @@ public class tSound : MonoBehaviour {
 			if (m_playingVoice.m_audioSource == null)
 			{
 				GameObject obj = new GameObject("voice audio");
+				DontDestroyOnLoad(obj);
 				obj.transform.position = Camera.main.transform.position;	
 				m_playingVoice.m_audioSource = obj.AddComponent(typeof(AudioSource)) as AudioSource;
 			}
@@ -128,6 +129,7 @@ public class tSound : MonoBehaviour {
 			if (m_musicInstance == null)
 			{
 				GameObject obj = new GameObject("Music Instance");
+				DontDestroyOnLoad(obj);
 				obj.transform.position = Camera.main.transform.position;	
 				m_musicInstance = obj.AddComponent(typeof(AudioSource)) as AudioSource;
 			}
@@ -277,6 +279,7 @@ public class tSound : MonoBehaviour {
 			if (m_playingSounds[n].m_audioSource == null)
 			{
 				GameObject obj = new GameObject("One shot audio");
+				DontDestroyOnLoad(obj);
 				obj.transform.position = Camera.main.transform.position;	
 				m_playingSounds[n].m_audioSource = obj.AddComponent(typeof(AudioSource)) as AudioSource;
 			}
@@ -319,9 +322,9 @@ public class tSound : MonoBehaviour {
 		{
 			if (m_playingSounds[n] != null)
 			{
-				if (m_playingSounds[n].m_audioSource.clip == m_sfxClips[(int)soundID].m_clip)
+				if (m_playingSounds[n].m_audioSource.clip == m_sfxClips[(int)soundID].m_clip && m_playingSounds[n].m_audioSource.isPlaying)
 				{
-					return m_playingSounds[n].m_audioSource.isPlaying;
+					return true;
 				}
 			}
 		}

@@ -59,8 +59,8 @@ public class tDifficultySelect : MonoBehaviour
 		switch ((eState)m_state.GetMain())
 		{
 			case eState.Hidden:
-				// The buttons are laid out in the scene and take their resting places in Start, so
-				// they are hidden only after the first frame.
+				// The buttons are laid out in the scene and take their resting places in Awake; they
+				// are hidden after the first frame.
 				if (!m_bStarted)
 				{
 					m_bStarted = true;

@@ -39,7 +39,7 @@ public class tSizeButton : MonoBehaviour
 
 	//---------------------- MonoBehaviour --------------------
 	// Use this for initialization
-	void Start ()
+	void Awake ()
 	{
 		// The rest position is taken from the scene layout. Setup and FallOn depend on it.
 		m_origin = transform.localPosition;

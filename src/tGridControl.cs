@@ -742,13 +742,14 @@ public class tGridControl : MonoBehaviour
                 bRet = false;
 
                 // With an odd tile count, the last tile cannot be paired. It is dropped from
-                // m_allTiles, but its game object stays alive.
+                // m_allTiles and destroyed.
                 if (m_activeTiles.Count < 2)
                 {
                     // Stray tile - remove it
                     tTileObj tile = m_activeTiles[0];
                     m_activeTiles.Remove(tile);
                     m_allTiles.Remove(tile);
+                    Destroy(tile.gameObject);
                     continue;
                 }
                 tTileObj tile1 = m_activeTiles[0];

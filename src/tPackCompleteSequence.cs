@@ -25,6 +25,7 @@ public class tPackCompleteSequence : MonoBehaviour
 
     public void Play()
     {
+        m_bFinished = false;
         m_state.SetMain((int)eState.Play);
     }
 

@@ -261,6 +261,8 @@ public class tTileObj : MonoBehaviour
 		// that is still moving just switches material.
 		if(!bBlocked && m_bBlocked && m_state.GetMain() == (int)eState.Idle)
 			m_state.SetMain((int)eState.FlickerUnblocked);
+		else if(bBlocked && m_state.GetMain() == (int)eState.FlickerUnblocked)
+			m_state.SetMain((int)eState.Idle);
 
 		m_bBlocked = bBlocked;
 
@@ -429,8 +431,6 @@ public class tTileObj : MonoBehaviour
 				col = new Color(faceRed, faceGreen, faceBlue, 1.0f);
 				m_faceObj.renderer.material.SetColor("_Color", col);
 
-				// m_startPos is a world position, taken with transform.position in ShootToFront,
-				// yet it is written here as a local position.
 				Vector3 disp9 = m_endPos - m_startPos;
 				Vector3 pos9 = m_startPos + (disp9 * tween);
 				transform.localPosition = pos9;
@@ -564,7 +564,7 @@ public class tTileObj : MonoBehaviour
 
 		// Start values are captured before SetSelected and the material swap, so the fade begins
 		// from the colours the tile actually showed.
-		m_startPos = transform.position;
+		m_startPos = transform.localPosition;
 		m_startScale = transform.localScale.x;
 
 		m_startFaceCol = m_faceObj.renderer.material.GetColor("_Color");

@@ -210,6 +210,7 @@ public class PuzzleTests
 			play.MatchPair();
 			play.Host.Pause();
 			List<string> before = play.Tiles().Select(Describe).OrderBy(s => s).ToList();
+			System.Text.Json.JsonDocument.Parse(tPlayerGame.Get().GetCurrentPackState().GetJSON()).Dispose();
 
 			play.Start();
 			play.TapPack(237);
@@ -224,6 +225,20 @@ public class PuzzleTests
 	{
 		tIVector3 p = tile.Object.GetComponent<tTileObj>().GetIPos();
 		return p.x + "," + p.y + "," + p.z + ":" + tile.Pictures;
+	}
+
+	[Fact]
+	public void ALevelListInTheDataFolderSkipsALevelWhoseFileIsMissing()
+	{
+		using (Play play = new Play())
+		{
+			string levels = System.IO.Path.Combine(play.Folder, "data", "Levels");
+			System.IO.Directory.CreateDirectory(levels);
+			System.IO.File.Copy(Play.Resource("Levels/Cross.txt"), System.IO.Path.Combine(levels, "Cross.txt"));
+			System.IO.File.WriteAllText(System.IO.Path.Combine(levels, "_level_list.txt"), string.Concat(Enumerable.Repeat("0,Gone\n", 99)) + "0,Cross\n");
+			play.StartAfterTutorial().OpenPack(236, 0);
+			Assert.Equal("Cross", tLevelManager.Get().GetLevelName());
+		}
 	}
 
 	[Fact]

@@ -52,10 +52,10 @@ public class tImagesDownloadTask {
 			
 			if (!task.IsFaulted && !task.IsCanceled)
 				m_results=task.Result;
-			bFinished=true;
+			Volatile.Write(ref bFinished,true);
 		});
 		
-		while (bFinished==false) {
+		while (Volatile.Read(ref bFinished)==false) {
 			
 		}
 

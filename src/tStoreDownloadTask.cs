@@ -61,11 +61,11 @@ public class tStoreDownloadTask
 	                                            .WhereExists("packfile")
 	                                            .OrderBy("packId")
 	              select storeItem;
-	  query.FindAsync().ContinueWith(t => { m_results = (t.IsFaulted || t.IsCanceled) ? null : t.Result; bFinished = true; return; });
+	  query.FindAsync().ContinueWith(t => { m_results = (t.IsFaulted || t.IsCanceled) ? null : t.Result; Volatile.Write(ref bFinished, true); return; });
 
 	  // Keep the worker thread busy until the Parse continuation sets bFinished, so IsDone only
 	  // turns true after m_results is set.
-	  while( !bFinished )
+	  while( !Volatile.Read(ref bFinished) )
 	  {
 	  }
 	}

@@ -316,8 +316,12 @@ public class tStoreItem: IComparable<tStoreItem>
 		{
 			if( m_fileWWW.isDone )
 			{
-				string zipPath = tPackManager.Get().GetPacksPath() + "/" + m_packID.ToString() + ".zip";
-				File.WriteAllBytes(zipPath,m_fileWWW.bytes);
+				// A failed download writes nothing, so a zip already here is kept.
+				if( m_fileWWW.error == null )
+				{
+					string zipPath = tPackManager.Get().GetPacksPath() + "/" + m_packID.ToString() + ".zip";
+					File.WriteAllBytes(zipPath,m_fileWWW.bytes);
+				}
 				return true;
 			}
 			return false;

@@ -142,18 +142,22 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void AnOwnedPackWithoutItsZipIsDownloadedAgainAndALongPressOffersIt()
+	public void AFailedReDownloadKeepsThePackAndAnOwnedPackWithoutItsZipIsDownloadedAgain()
 	{
 		using (Play play = SyncedStore())
 		{
+			File.Delete(Path.Combine(StandIn.Settings.ParseDataPath, "236.zip"));
 			for (int i = 0; i < 5 && !play.Shows("Download this pack again?"); i++)
 			{
 				play.Host.Hold(Button(play, "PackButton", 236));
 				play.Wait(0.5f);
 			}
 			Assert.True(play.Shows("Download this pack again?"));
-			play.Tap("NoButton");
-			play.Wait(1.5f);
+			play.Tap("YesButton");
+			play.WaitFor(() => play.Scene == "Game" && play.Tappable("ButtonStore").Count == 1);
+			Assert.Equal(File.ReadAllBytes(Play.Resource("Packs/236.bytes")), File.ReadAllBytes(tPackZip.GetZipName(236)));
+			play.Tap("ButtonStore");
+			play.CloseStoreHelp();
 
 			File.Delete(tPackZip.GetZipName(237));
 			play.TapUntil(() => Button(play, "PackButton", 237), () => play.Shows("This pack needs downloading, do it now?"));

@@ -53,9 +53,8 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetTitle()
 	{
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		// Falls back to the default title when the app language has no localized entry (Packs.txt
-		// writes a missing one as an empty string).
-		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && !string.IsNullOrEmpty(m_locTitle[(int)appLang]) )
+		// Falls back to the default title when the app language has no localized entry.
+		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && m_locTitle[(int)appLang] != null )
 		{
 			return m_locTitle[(int)appLang];
 		}
@@ -64,7 +63,7 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetDescription()
 	{ 
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && !string.IsNullOrEmpty(m_locDescription[(int)appLang]) )
+		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && m_locDescription[(int)appLang] != null )
 		{
 			return m_locDescription[(int)appLang];
 		}
@@ -217,8 +216,10 @@ public class tStoreItem: IComparable<tStoreItem>
 		m_locDescription = new string[m_langs.Length];
 		for( int i = 0; i < m_langs.Length; i++ )
 		{
-			m_locTitle[i] = (string)json[m_langs[i] + "_title"];
-			m_locDescription[i] = (string)json[m_langs[i] + "_description"];
+			// CreateJSON writes a missing entry as an empty string, which reads back as missing.
+			string title = json[m_langs[i] + "_title"], description = json[m_langs[i] + "_description"];
+			m_locTitle[i] = string.IsNullOrEmpty(title) ? null : title;
+			m_locDescription[i] = string.IsNullOrEmpty(description) ? null : description;
 		}										
 		m_coins = json["coins"].AsInt;
 		m_purchaseType = json["purchaseType"].AsInt;
@@ -238,8 +239,7 @@ public class tStoreItem: IComparable<tStoreItem>
 		m_jsonStr = "\"" + m_packID.ToString() + "\": {\n";
 		JSONAddInt("packID",m_packID);
 		JSONAddString("title",m_title);
-		// Quotes and newlines are removed because the JSON writer doesn't escape values. The field
-		// itself is changed.
+		// Quotes become ' and newlines are removed from the description, in the field itself.
 		m_description = m_description.Replace("\"","'");
 		m_description = m_description.Replace("\n",string.Empty);
 		JSONAddString("description",m_description);
@@ -266,7 +266,8 @@ public class tStoreItem: IComparable<tStoreItem>
 	}
 	private void JSONAddString( string key, string val )
 	{
-		m_jsonStr += "\t\"" + key + "\": \"" + val + "\",\n";
+		// Backslashes, quotes and line breaks are escaped, as the JSON reader undoes them.
+		m_jsonStr += "\t\"" + key + "\": \"" + (val ?? string.Empty).Replace("\\","\\\\").Replace("\"","\\\"").Replace("\n","\\n").Replace("\r","\\r") + "\",\n";
 	}	
 	private void LoadLocalPicture( bool bReallyLoad )
 	{

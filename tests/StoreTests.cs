@@ -175,7 +175,7 @@ public class StoreTests
 		using (Play play = new Play())
 		{
 			string parse = play.Parse();
-			Play.WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Trains|1|2|0|0",
+			Play.WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Steam \\\"Trains\\\"|1|2|0|0",
 				"251|Only French|1|3|0|0|\"languageAvailable\":\"fr,\"", "252|Not Here|1|4|0|0|\"regionPublishDenied\":\"en\"");
 			string store = File.ReadAllText(Path.Combine(parse, "Store.json")).Replace("\"languageAvailable\":\"en,fr,\",\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"", "\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"");
 			File.WriteAllText(Path.Combine(parse, "Store.json"), store);
@@ -185,7 +185,7 @@ public class StoreTests
 			play.StartAfterTutorial();
 			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("StoreItemButton").Count == 1);
 			Assert.Equal(250, play.Tappable("StoreItemButton")[0].Object.GetComponent<tButton>().m_ID);
-			Assert.True(play.Shows("Trains"));
+			Assert.True(play.Shows("Steam \"Trains\""));
 			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Play.Resource("StorePics/243.png"))), play.Tappable("StoreItemButton")[0].Pictures);
 			Assert.True(File.Exists(Path.Combine(tPackManager.Get().GetPackPicsPath(), "250.png")));
 			play.WaitFor(() => tPlayer.Get().GetStoreImagesTimeStamp() == new DateTime(2026, 2, 1));
@@ -196,7 +196,7 @@ public class StoreTests
 			play.Start();
 			play.WaitFor(() => play.Scene == "PackStore");
 			play.Wait(1.0f);
-			Assert.True(play.Shows("Trains"), string.Join("\n", play.Screen()));
+			Assert.True(play.Shows("Steam \"Trains\""), string.Join("\n", play.Screen()));
 			Assert.True(play.Shows("Colours and Shapes"));
 			Assert.Equal(4, tPackManager.Get().GetNumStoreItems());
 		}

@@ -227,6 +227,7 @@ public class tScrollList : MonoBehaviour
 				}
 			}
 			else if ( tr.x < rightLimit ) {
+				m_offset += ( rightLimit - tr.x );
 				m_velocity = 0.0f;
 				tr.x = rightLimit;
 
@@ -245,8 +246,8 @@ public class tScrollList : MonoBehaviour
 	#region INIT
 	/// <summary>
 	/// Rebuilds every item from the callback. Limits are taken as world offsets of the limit
-	/// objects from this object, so they must be positioned before Init. A kept position outside
-	/// the limits falls back to the left limit.
+	/// objects from this object, so they must be positioned before Init. A kept position left of
+	/// where the list can scroll, or right of the right limit, falls back to the left limit.
 	/// </summary>
 	public void Init (int numItems, cicbPtr createItemCallback, bool bResetPos, bool bCentralize) {
 		ClearButtonList();
@@ -296,7 +297,7 @@ public class tScrollList : MonoBehaviour
 				np.x = m_leftPosLimit;
 			}
 		}
-		else if ( np.x < m_leftPosLimit || np.x > m_rightPosLimit ) {
+		else if ( np.x < Mathf.Min( m_leftPosLimit, m_rightPosLimit - m_totalItemsHeight ) || np.x > m_rightPosLimit ) {
 			np.x = m_leftPosLimit;
 		}
 

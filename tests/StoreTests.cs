@@ -66,25 +66,31 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void ARowFollowsADragAndIdleRowsWobble()
+	public void ARowFollowsADragKeepsItsPlaceWhenTheStoreIsRebuiltAndIdleRowsWobble()
 	{
-		using (Play play = new Play().StartAfterTutorial())
+		using (Play play = new Play())
 		{
-			play.WaitFor(() => play.Scene == "PackStore");
+			Play.WriteStore(play.Parse(), "240|Fruit|1|1|0|0", "241|Vegetables|1|2|0|0", "242|Flags|1|3|0|0", "243|Birds|1|4|0|0", "244|Boats|1|5|0|0");
+			play.StartAfterTutorial();
+			play.WaitFor(() => play.Scene == "PackStore" && tStoreScene.Get().m_scrollRow[0].m_listItems.Length == 5);
 			play.Wait(1.0f);
 			play.WaitFor(() => tStoreScene.Get().m_scrollRow[0].GetComponent<Animator>().State == "Wobble", 10.0f);
 
-			tScrollList row = tStoreScene.Get().m_scrollRow[2];
+			tScrollList row = tStoreScene.Get().m_scrollRow[0];
 			float before = row.m_scrollObject.transform.localPosition.x;
-			Vector3 pos = Camera.main.WorldToScreenPoint(StoreItem(play, 244).transform.position);
+			Vector3 pos = Camera.main.WorldToScreenPoint(StoreItem(play, 241).transform.position);
 			for (int i = 0; i <= 10; i++)
 			{
-				Input.SetPointer(true, new Vector3(pos.x + 8 * i, pos.y, 0));
+				Input.SetPointer(true, new Vector3(pos.x - 8 * i, pos.y, 0));
 				play.Host.Frame();
 			}
-			Input.SetPointer(false, new Vector3(pos.x + 80, pos.y, 0));
+			Input.SetPointer(false, new Vector3(pos.x - 80, pos.y, 0));
+			play.Wait(1.0f);
+			float x = row.m_scrollObject.transform.localPosition.x;
+			Assert.True(x < before - 0.5f);
+			tStoreScene.Get().StoreItemsDirty(true);
 			play.Host.Frame();
-			Assert.True(row.m_scrollObject.transform.localPosition.x > before + 0.5f);
+			Assert.Equal(x, row.m_scrollObject.transform.localPosition.x);
 		}
 	}
 

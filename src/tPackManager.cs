@@ -264,6 +264,8 @@ public class tPackManager : MonoBehaviour
         {
             Resources.UnloadAsset(ta);
         }
+
+        m_bInitialised = true;
     }
 
     tStoreDownloadTask m_storeDownloadTask = null;

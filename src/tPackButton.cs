@@ -42,6 +42,7 @@ public class tPackButton : MonoBehaviour
         }
         else
         {
+            m_packID = -1;
             m_titleText.SetString("NULL");
             m_picObj.renderer.material.mainTexture = null;            
         }        

@@ -419,14 +419,14 @@ public class tPackManager : MonoBehaviour
 
     private bool m_bDownloadingPreview = false;
     /// <summary>
-    /// Assumes m_packID still names a store item; a null item would throw here.
+    /// A refreshed catalogue without the pack ends the preview download.
     /// </summary>
     private bool UpdateDownloadingPreview()
     {
         bool bComplete = false;
         
         tStoreItem storeItem = GetStoreItemFromID(m_packID);
-        if (storeItem.WaitForPreviewDownload())
+        if (storeItem == null || storeItem.WaitForPreviewDownload())
         {            
             tLog.Log(tLog.eType.Mine, "Download preview complete");
             bComplete = true;
@@ -507,8 +507,7 @@ public class tPackManager : MonoBehaviour
     }
     
     /// <summary>
-    /// defaultPacks is a comma list of IDs; entries that fail to parse give 0 from TryParse, not
-    /// -1, so they are added as pack 0.
+    /// defaultPacks is a comma list of IDs; entries that fail to parse are skipped.
     /// </summary>
     void SetupDefaultPacks()
     {
@@ -521,8 +520,7 @@ public class tPackManager : MonoBehaviour
         for (int i = 0; i < data.Length; i++)
         {
             int packID = -1;
-            int.TryParse(data[i], out packID);
-            if (packID != -1)
+            if (int.TryParse(data[i], out packID))
             {
                 m_defaultPacks.Add(packID);
             }

@@ -198,7 +198,7 @@ public class tStoreItem: IComparable<tStoreItem>
 			}
 			catch (Exception e)
 			{
-				tLog.Log(tLog.eType.Error,"UnpackIconData Error: " + e.InnerException );
+				tLog.Log(tLog.eType.Error,"UnpackIconData Error: " + e.Message );
 			}
 			// The data is cleared and true is returned even when decoding or the file write fails.
 			m_iconData = null;
@@ -363,8 +363,11 @@ public class tStoreItem: IComparable<tStoreItem>
 		{
 			if( m_fileWWW.isDone )
 			{
-				if( m_fileWWW.texture != null )
+				// Each read of texture makes a new texture, so the one read here is destroyed.
+				Texture2D texture = m_fileWWW.texture;
+				if( texture != null )
 				{
+					GameObject.Destroy(texture);
 					m_preview = tUtils.NewTexture(false);
 					m_fileWWW.LoadImageIntoTexture(m_preview);
 				}

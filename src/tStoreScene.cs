@@ -375,7 +375,7 @@ public class tStoreScene : MonoBehaviour
 
 				// Show different title for tutorial.
 				m_titleNormal.SetActive( tPlayer.Get().FirstTimeInStore() > 0 );
-				m_titleTutorial.SetActive( false );
+				m_titleTutorial.SetActive( tPlayer.Get().FirstTimeInStore() == 0 );
 
 
 				tGlobals.Get().StoreOpened();

@@ -164,13 +164,14 @@ public class tStoreItem: IComparable<tStoreItem>
 					m_previewURL = file.Url.AbsoluteUri;
 					ParseFile file2 = po.Get<ParseFile>("packfile");
 					m_zipURL = file2.Url.AbsoluteUri;
-					// get the icon info from an existing pack if any
+					// get the icon info, and the download running for it, from an existing pack if any
 					tStoreItem existingItem = tPackManager.Get().GetStoreItemFromID(m_packID);
 					if( existingItem != null )
 					{
 						m_bHasIcon = existingItem.HasIcon();
 						m_icon = existingItem.GetIconRaw();
 						m_bIconIsResource = existingItem.IconIsResource();
+						m_fileWWW = existingItem.m_fileWWW;
 					}
 				}
 			}

@@ -53,9 +53,8 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetTitle()
 	{
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		// Falls back to the default title when the app language has no localized entry (Packs.txt
-		// writes a missing one as an empty string).
-		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && !string.IsNullOrEmpty(m_locTitle[(int)appLang]) )
+		// Falls back to the default title when the app language has no localized entry.
+		if( m_locTitle!=null && (int)appLang < m_locTitle.Length && m_locTitle[(int)appLang] != null )
 		{
 			return m_locTitle[(int)appLang];
 		}
@@ -64,7 +63,7 @@ public class tStoreItem: IComparable<tStoreItem>
 	public string GetDescription()
 	{ 
 		tLocalization.eAppLang    appLang = tLocalization.Get().GetAppLang();
-		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && !string.IsNullOrEmpty(m_locDescription[(int)appLang]) )
+		if( m_locDescription!=null && (int)appLang < m_locDescription.Length && m_locDescription[(int)appLang] != null )
 		{
 			return m_locDescription[(int)appLang];
 		}
@@ -165,13 +164,14 @@ public class tStoreItem: IComparable<tStoreItem>
 					m_previewURL = file.Url.AbsoluteUri;
 					ParseFile file2 = po.Get<ParseFile>("packfile");
 					m_zipURL = file2.Url.AbsoluteUri;
-					// get the icon info from an existing pack if any
+					// get the icon info, and the download running for it, from an existing pack if any
 					tStoreItem existingItem = tPackManager.Get().GetStoreItemFromID(m_packID);
 					if( existingItem != null )
 					{
 						m_bHasIcon = existingItem.HasIcon();
 						m_icon = existingItem.GetIconRaw();
 						m_bIconIsResource = existingItem.IconIsResource();
+						m_fileWWW = existingItem.m_fileWWW;
 					}
 				}
 			}
@@ -199,7 +199,7 @@ public class tStoreItem: IComparable<tStoreItem>
 			}
 			catch (Exception e)
 			{
-				tLog.Log(tLog.eType.Error,"UnpackIconData Error: " + e.InnerException );
+				tLog.Log(tLog.eType.Error,"UnpackIconData Error: " + e.Message );
 			}
 			// The data is cleared and true is returned even when decoding or the file write fails.
 			m_iconData = null;
@@ -217,8 +217,10 @@ public class tStoreItem: IComparable<tStoreItem>
 		m_locDescription = new string[m_langs.Length];
 		for( int i = 0; i < m_langs.Length; i++ )
 		{
-			m_locTitle[i] = (string)json[m_langs[i] + "_title"];
-			m_locDescription[i] = (string)json[m_langs[i] + "_description"];
+			// CreateJSON writes a missing entry as an empty string, which reads back as missing.
+			string title = json[m_langs[i] + "_title"], description = json[m_langs[i] + "_description"];
+			m_locTitle[i] = string.IsNullOrEmpty(title) ? null : title;
+			m_locDescription[i] = string.IsNullOrEmpty(description) ? null : description;
 		}										
 		m_coins = json["coins"].AsInt;
 		m_purchaseType = json["purchaseType"].AsInt;
@@ -238,8 +240,7 @@ public class tStoreItem: IComparable<tStoreItem>
 		m_jsonStr = "\"" + m_packID.ToString() + "\": {\n";
 		JSONAddInt("packID",m_packID);
 		JSONAddString("title",m_title);
-		// Quotes and newlines are removed because the JSON writer doesn't escape values. The field
-		// itself is changed.
+		// Quotes become ' and newlines are removed from the description, in the field itself.
 		m_description = m_description.Replace("\"","'");
 		m_description = m_description.Replace("\n",string.Empty);
 		JSONAddString("description",m_description);
@@ -266,7 +267,8 @@ public class tStoreItem: IComparable<tStoreItem>
 	}
 	private void JSONAddString( string key, string val )
 	{
-		m_jsonStr += "\t\"" + key + "\": \"" + val + "\",\n";
+		// Backslashes, quotes and line breaks are escaped, as the JSON reader undoes them.
+		m_jsonStr += "\t\"" + key + "\": \"" + (val ?? string.Empty).Replace("\\","\\\\").Replace("\"","\\\"").Replace("\n","\\n").Replace("\r","\\r") + "\",\n";
 	}	
 	private void LoadLocalPicture( bool bReallyLoad )
 	{
@@ -316,8 +318,12 @@ public class tStoreItem: IComparable<tStoreItem>
 		{
 			if( m_fileWWW.isDone )
 			{
-				string zipPath = tPackManager.Get().GetPacksPath() + "/" + m_packID.ToString() + ".zip";
-				File.WriteAllBytes(zipPath,m_fileWWW.bytes);
+				// A failed download writes nothing, so a zip already here is kept.
+				if( m_fileWWW.error == null )
+				{
+					string zipPath = tPackManager.Get().GetPacksPath() + "/" + m_packID.ToString() + ".zip";
+					File.WriteAllBytes(zipPath,m_fileWWW.bytes);
+				}
 				return true;
 			}
 			return false;
@@ -358,8 +364,11 @@ public class tStoreItem: IComparable<tStoreItem>
 		{
 			if( m_fileWWW.isDone )
 			{
-				if( m_fileWWW.texture != null )
+				// Each read of texture makes a new texture, so the one read here is destroyed.
+				Texture2D texture = m_fileWWW.texture;
+				if( texture != null )
 				{
+					GameObject.Destroy(texture);
 					m_preview = tUtils.NewTexture(false);
 					m_fileWWW.LoadImageIntoTexture(m_preview);
 				}

@@ -66,25 +66,31 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void ARowFollowsADragAndIdleRowsWobble()
+	public void ARowFollowsADragKeepsItsPlaceWhenTheStoreIsRebuiltAndIdleRowsWobble()
 	{
-		using (Play play = new Play().StartAfterTutorial())
+		using (Play play = new Play())
 		{
-			play.WaitFor(() => play.Scene == "PackStore");
+			Play.WriteStore(play.Parse(), "240|Fruit|1|1|0|0", "241|Vegetables|1|2|0|0", "242|Flags|1|3|0|0", "243|Birds|1|4|0|0", "244|Boats|1|5|0|0");
+			play.StartAfterTutorial();
+			play.WaitFor(() => play.Scene == "PackStore" && tStoreScene.Get().m_scrollRow[0].m_listItems.Length == 5);
 			play.Wait(1.0f);
 			play.WaitFor(() => tStoreScene.Get().m_scrollRow[0].GetComponent<Animator>().State == "Wobble", 10.0f);
 
-			tScrollList row = tStoreScene.Get().m_scrollRow[2];
+			tScrollList row = tStoreScene.Get().m_scrollRow[0];
 			float before = row.m_scrollObject.transform.localPosition.x;
-			Vector3 pos = Camera.main.WorldToScreenPoint(StoreItem(play, 244).transform.position);
+			Vector3 pos = Camera.main.WorldToScreenPoint(StoreItem(play, 241).transform.position);
 			for (int i = 0; i <= 10; i++)
 			{
-				Input.SetPointer(true, new Vector3(pos.x + 8 * i, pos.y, 0));
+				Input.SetPointer(true, new Vector3(pos.x - 8 * i, pos.y, 0));
 				play.Host.Frame();
 			}
-			Input.SetPointer(false, new Vector3(pos.x + 80, pos.y, 0));
+			Input.SetPointer(false, new Vector3(pos.x - 80, pos.y, 0));
+			play.Wait(1.0f);
+			float x = row.m_scrollObject.transform.localPosition.x;
+			Assert.True(x < before - 0.5f);
+			tStoreScene.Get().StoreItemsDirty(true);
 			play.Host.Frame();
-			Assert.True(row.m_scrollObject.transform.localPosition.x > before + 0.5f);
+			Assert.Equal(x, row.m_scrollObject.transform.localPosition.x);
 		}
 	}
 
@@ -142,18 +148,22 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void AnOwnedPackWithoutItsZipIsDownloadedAgainAndALongPressOffersIt()
+	public void AFailedReDownloadKeepsThePackAndAnOwnedPackWithoutItsZipIsDownloadedAgain()
 	{
 		using (Play play = SyncedStore())
 		{
+			File.Delete(Path.Combine(StandIn.Settings.ParseDataPath, "236.zip"));
 			for (int i = 0; i < 5 && !play.Shows("Download this pack again?"); i++)
 			{
 				play.Host.Hold(Button(play, "PackButton", 236));
 				play.Wait(0.5f);
 			}
 			Assert.True(play.Shows("Download this pack again?"));
-			play.Tap("NoButton");
-			play.Wait(1.5f);
+			play.Tap("YesButton");
+			play.WaitFor(() => play.Scene == "Game" && play.Tappable("ButtonStore").Count == 1);
+			Assert.Equal(File.ReadAllBytes(Play.Resource("Packs/236.bytes")), File.ReadAllBytes(tPackZip.GetZipName(236)));
+			play.Tap("ButtonStore");
+			play.CloseStoreHelp();
 
 			File.Delete(tPackZip.GetZipName(237));
 			play.TapUntil(() => Button(play, "PackButton", 237), () => play.Shows("This pack needs downloading, do it now?"));
@@ -171,7 +181,7 @@ public class StoreTests
 		using (Play play = new Play())
 		{
 			string parse = play.Parse();
-			Play.WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Trains|1|2|0|0",
+			Play.WriteStore(parse, "236|Colours and Shapes|1|1|0|0", "237|Colours and Animals|2|1|0|0", "250|Steam \\\"Trains\\\"|1|2|0|0",
 				"251|Only French|1|3|0|0|\"languageAvailable\":\"fr,\"", "252|Not Here|1|4|0|0|\"regionPublishDenied\":\"en\"");
 			string store = File.ReadAllText(Path.Combine(parse, "Store.json")).Replace("\"languageAvailable\":\"en,fr,\",\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"", "\"regionPublishAvailable\":\"any\",\"languageAvailable\":\"fr,\"");
 			File.WriteAllText(Path.Combine(parse, "Store.json"), store);
@@ -181,7 +191,7 @@ public class StoreTests
 			play.StartAfterTutorial();
 			play.WaitFor(() => play.Scene == "PackStore" && play.Tappable("StoreItemButton").Count == 1);
 			Assert.Equal(250, play.Tappable("StoreItemButton")[0].Object.GetComponent<tButton>().m_ID);
-			Assert.True(play.Shows("Trains"));
+			Assert.True(play.Shows("Steam \"Trains\""));
 			Assert.Equal(GameHost.Hash(File.ReadAllBytes(Play.Resource("StorePics/243.png"))), play.Tappable("StoreItemButton")[0].Pictures);
 			Assert.True(File.Exists(Path.Combine(tPackManager.Get().GetPackPicsPath(), "250.png")));
 			play.WaitFor(() => tPlayer.Get().GetStoreImagesTimeStamp() == new DateTime(2026, 2, 1));
@@ -192,7 +202,7 @@ public class StoreTests
 			play.Start();
 			play.WaitFor(() => play.Scene == "PackStore");
 			play.Wait(1.0f);
-			Assert.True(play.Shows("Trains"), string.Join("\n", play.Screen()));
+			Assert.True(play.Shows("Steam \"Trains\""), string.Join("\n", play.Screen()));
 			Assert.True(play.Shows("Colours and Shapes"));
 			Assert.Equal(4, tPackManager.Get().GetNumStoreItems());
 		}

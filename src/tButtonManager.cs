@@ -229,8 +229,6 @@ public class tButtonManager : MonoBehaviour
 
 	tButton GetMouseOnButton( Vector3 mousePos )
 	{
-		Vector3 pos = mousePos;
-
 		Ray ray = new Ray( Vector3.zero, Vector3.up );
 		RaycastHit hit = new RaycastHit();
 
@@ -239,7 +237,7 @@ public class tButtonManager : MonoBehaviour
 		Camera camera = Camera.main;
 		if ( ( camera != null ) && ( camera.enabled ) )
 		{
-			ray = camera.ScreenPointToRay( pos );
+			ray = camera.ScreenPointToRay( mousePos );
 
 			int iMask = camera.cullingMask;
 			// Only layers the main camera renders can be hit, up to 1500 units away. With no
@@ -248,7 +246,7 @@ public class tButtonManager : MonoBehaviour
 			{
 				GameObject obj = hit.collider.gameObject;
 
-				if ( (bool)obj )
+				if ( obj )
 				{
 					tButton cb = obj.GetComponent<tButton>();
 					if ( ( button == null ) || ( obj.layer == 8 ) )

@@ -100,9 +100,9 @@ public class tGameScreen : MonoBehaviour
 				tTopPanel.Get().Show(true);
 				tAdManager.Get().Trigger(tAdManager.eTrigger.BannerGame);
 				tPackState packState = tPlayerGame.Get().GetCurrentPackState();
-				// A puzzle left in play is resumed. Tutorial stage 0 also goes straight into a
+				// A puzzle left in play is resumed. The tutorial's first stage also goes straight into a
 				// puzzle, skipping difficulty selection.
-				if (packState.PuzzleInPlay() || tPlayerGame.Get().GetTutorialStage() == 0)
+				if (packState.PuzzleInPlay() || tPlayerGame.Get().GetTutorialStage() == (int)tTutorial.eStage.LevelStarted)
 				{
 					tParseLogging.Log("Start GameScene Puzzle");
 					m_state.SetMain((int)eState.SetupPuzzle);
@@ -155,8 +155,8 @@ public class tGameScreen : MonoBehaviour
 				tLocalNotifications.Get().SetCurrentWord(tPackManager.Get().GetPackZip().GetWordText(tPlayer.Get().GetCurrentPack().GetLevel()));
 				tPackState packState = tPlayerGame.Get().GetCurrentPackState();
 				packState.PuzzleInPlay(true);
-				// Hint buttons appear only once the tutorial is past stage 5.
-				if (tPlayerGame.Get().GetTutorialStage() > 5)
+				// Hint buttons appear only once the tutorial is past GotoStore.
+				if (tPlayerGame.Get().GetTutorialStage() > (int)tTutorial.eStage.GotoStore)
 				{
 					tHintButtons.Get().AnimOn();
 				}
@@ -198,11 +198,11 @@ public class tGameScreen : MonoBehaviour
 						{
 							string hintQStr = hintQuestionIDs[(int)m_hintType];
 							string buttonStr = hintButtonIDs[(int)m_hintType];
-							string q = tLocalization.Get().GetLocalizedString(hintQStr);
-							string b = tLocalization.Get().GetLocalizedString(buttonStr);
+							string question = tLocalization.Get().GetLocalizedString(hintQStr);
+							string buttonText = tLocalization.Get().GetLocalizedString(buttonStr);
 							// Back presses are left to the dialog while it is open.
 							Get().m_bHandleBackButton = false;
-							tGameMessage.Get().Open(m_hintCoins, q, string.Empty, b, tPlayerGame.Get().HintShowAgainMessageOn(), (int)m_hintType);
+							tGameMessage.Get().Open(m_hintCoins, question, string.Empty, buttonText, tPlayerGame.Get().HintShowAgainMessageOn(), (int)m_hintType);
 							m_state.IncSub();
 						}
 						else
@@ -305,10 +305,10 @@ public class tGameScreen : MonoBehaviour
 						{
 							// The first tutorial puzzle ends the session right after the win,
 							// without advancing the pack level.
-							if (tPlayerGame.Get().PlayTutorial() && tPlayerGame.Get().GetTutorialStage() == 5)// is this our first puzzle? forcibly exit puzzle early after it has been won
+							if (tPlayerGame.Get().PlayTutorial() && tPlayerGame.Get().GetTutorialStage() == (int)tTutorial.eStage.GotoStore)// is this our first puzzle? forcibly exit puzzle early after it has been won
 							{
 								tPlayerGame.Get().PlayTutorial(false);
-								tPlayerGame.Get().SetTutorialStage(6);
+								tPlayerGame.Get().SetTutorialStage((int)tTutorial.eStage.NoMoreMoves);
 								GotoStore();
 							}
 							else
@@ -501,8 +501,8 @@ public class tGameScreen : MonoBehaviour
 			{
 				if (numPuzzleCompleted >= completedTotals[i])
 				{
-					// The outer index is the platform enum value, so that enum must list IOS, HTC
-					// and T in this order.
+					// The outer index is the platform enum value (Google, iOS, Amazon), so the arrays
+					// stand in that order.
 					tSocialManager.Get().UnlockAchievement(achievementIDs[(int)tProjectSettings.Get().m_platform][i]);
 				}
 			}

@@ -153,14 +153,14 @@ public class tGridControl : MonoBehaviour
                 {
                     case 0:     // Anim tiles out
                     {
-                        float z = 15f;
+                        float radius = 15f;
                         for (int i = 0; i < m_activeTiles.Count; ++i)
                         {
                             // The angle is picked in 0..360 but passed to Sin/Cos, which take
-                            // radians. It still gives a point on a circle of radius z, just not a
+                            // radians. It still gives a point on a circle of that radius, just not a
                             // uniform spread.
-                            float rand = UnityEngine.Random.Range(0f, 360);
-                            Vector3 start = new Vector3(Mathf.Sin(rand) * z, Mathf.Cos(rand) * z, m_activeTiles[i].transform.localPosition.z);
+                            float angle = UnityEngine.Random.Range(0f, 360);
+                            Vector3 start = new Vector3(Mathf.Sin(angle) * radius, Mathf.Cos(angle) * radius, m_activeTiles[i].transform.localPosition.z);
                             m_activeTiles[i].ShuffleOut(start, UnityEngine.Random.Range(0f, 0.1f));
                         }
 
@@ -461,11 +461,11 @@ public class tGridControl : MonoBehaviour
         }
 
         // Create the runtime tile cache
-        int packID = tPlayer.Get().GetCurrentPack().GetLevel();
+        int packLevel = tPlayer.Get().GetCurrentPack().GetLevel();
         // Sizes the image cache from a quarter of the tiles plus two. For example, 144 tiles give
         // 38 entries.
-        int numTilesInPlay = m_allTiles.Count / 4 + 2;      // Need enough to display twice the 4-set of tiles that are in play at once
-        tImageCache.Get().Init(tPlayer.Get().GetCurrentPackID(), packID, numTilesInPlay);
+        int numPics = m_allTiles.Count / 4 + 2;      // Need enough to display twice the 4-set of tiles that are in play at once
+        tImageCache.Get().Init(tPlayer.Get().GetCurrentPackID(), packLevel, numPics);
 
         for (int i = 0; i < m_allTiles.Count; ++i)
         {
@@ -486,7 +486,7 @@ public class tGridControl : MonoBehaviour
         int levelIndex = packState.GetLevelIndex(packLevel);
 
         // Create level from level descriptor
-        if (tPlayerGame.Get().GetTutorialStage() < 5)
+        if (tPlayerGame.Get().GetTutorialStage() < (int)tTutorial.eStage.GotoStore)
         {
             tLevelManager.Get().LoadTutorialLevel();
         }
@@ -505,12 +505,12 @@ public class tGridControl : MonoBehaviour
         tLevelManager level = tLevelManager.Get();
         int numTiles = level.m_tiles.Count;
 
-        string seperator = " | ";
-        string debugString = "Create New Level" + seperator;
-        debugString += "NumTiles=" + numTiles.ToString() + seperator;
-        debugString += "LevelName=" + level.GetLevelName() + seperator;
-        debugString += "PackLevel=" + packLevel.ToString() + seperator;
-        debugString += "Difficulty=" + tPlayerGame.Get().m_difficulty.ToString() + seperator;
+        string separator = " | ";
+        string debugString = "Create New Level" + separator;
+        debugString += "NumTiles=" + numTiles.ToString() + separator;
+        debugString += "LevelName=" + level.GetLevelName() + separator;
+        debugString += "PackLevel=" + packLevel.ToString() + separator;
+        debugString += "Difficulty=" + tPlayerGame.Get().m_difficulty.ToString() + separator;
         tParseLogging.Log(debugString);
 
         for (int i = 0; i < numTiles; ++i)
@@ -531,7 +531,7 @@ public class tGridControl : MonoBehaviour
         SetupGrid();
 
         // For tutorial, pic assignment is scripted
-        if (tPlayerGame.Get().GetTutorialStage() < 5)
+        if (tPlayerGame.Get().GetTutorialStage() < (int)tTutorial.eStage.GotoStore)
         {
             // The tutorial layout needs at least six tiles; indices 0..5 get three scripted pairs,
             // and the pairings are not all neighbouring indices.
@@ -577,11 +577,11 @@ public class tGridControl : MonoBehaviour
             // before the failure, possibly none.
             try
             {
-                JSONArray array = (JSONArray)parsed["Tiles"];
-                int count = array.Count;
+                JSONArray tiles = (JSONArray)parsed["Tiles"];
+                int count = tiles.Count;
                 for (int i = 0; i < count; ++i)
                 {   
-                    JSONNode node = array[i];
+                    JSONNode node = tiles[i];
 
                     // Create game tile object
                     tTileObj tileObj = (tTileObj)Instantiate(m_tilePrefab);
@@ -707,7 +707,7 @@ public class tGridControl : MonoBehaviour
         tUtils.RandomShuffleList(picNumber);
 
         int[] freeIndex = new int[2];
-        int value = 0;
+        int pairIndex = 0;
         bool bDone = false;
         while (!bDone)
         {
@@ -729,12 +729,12 @@ public class tGridControl : MonoBehaviour
                 for (int i = 0; i < 2; ++i)
                 {
                     tTileObj tile = m_freeTiles[freeIndex[i]];
-                    tile.SetPic(picNumber[value]);
+                    tile.SetPic(picNumber[pairIndex]);
                     SetGridOccupied(tile.GetIPos(), -1);
 
                      m_activeTiles.Remove(tile);
                 }
-                value++;
+                pairIndex++;
             }
             else if (m_activeTiles.Count > 0)
             {
@@ -754,13 +754,13 @@ public class tGridControl : MonoBehaviour
                 }
                 tTileObj tile1 = m_activeTiles[0];
                 tTileObj tile2 = m_activeTiles[1];
-                tile1.SetPic(picNumber[value]);
-                tile2.SetPic(picNumber[value]);
+                tile1.SetPic(picNumber[pairIndex]);
+                tile2.SetPic(picNumber[pairIndex]);
                 SetGridOccupied(tile1.GetIPos(), -1);
                 SetGridOccupied(tile2.GetIPos(), -1);
                 m_activeTiles.Remove(tile1);
                 m_activeTiles.Remove(tile2);
-                value++;
+                pairIndex++;
             }
             else
             {
@@ -1159,15 +1159,15 @@ public class tGridControl : MonoBehaviour
     int GetRemoveDir(tTileObj tile)
     {
         // Find the tile's grid position
-        tIVector3 iPos1 = tile.GetIPos();
+        tIVector3 iPos = tile.GetIPos();
 
         bool bTopFree = true;
         bool bLeftFree = true;
         bool bRightFree = true;
 
-        int x = iPos1.x;
-        int y = iPos1.y;
-        int z = iPos1.z;
+        int x = iPos.x;
+        int y = iPos.y;
+        int z = iPos.z;
 
         // Check above
         if (z + 1 < m_maxLayers)

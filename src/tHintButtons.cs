@@ -216,18 +216,18 @@ public class tHintButtons : MonoBehaviour
     /// Clears all three triggers first so a pending trigger from an interrupted sequence cannot
     /// fire after the new one.
     /// </summary>
-    void SetAnimTrigger(int butt, string trig)
+    void SetAnimTrigger(int button, string trigger)
     {
-        m_animators[butt].ResetTrigger("AnimOn");
-        m_animators[butt].ResetTrigger("AnimOff");
-        m_animators[butt].ResetTrigger("Pop");
-        m_animators[butt].SetTrigger(trig);
+        m_animators[button].ResetTrigger("AnimOn");
+        m_animators[button].ResetTrigger("AnimOff");
+        m_animators[button].ResetTrigger("Pop");
+        m_animators[button].SetTrigger(trigger);
     }
 
     public void FlagTileSelected(bool bSelected)
     {
-        // Before tutorial stage 6 the pair icon state is left alone.
-        if (tPlayerGame.Get().GetTutorialStage() >= 6)
+        // Before the tutorial's NoMoreMoves stage the pair icon state is left alone.
+        if (tPlayerGame.Get().GetTutorialStage() >= (int)tTutorial.eStage.NoMoreMoves)
         {
             m_pairButtonState = bSelected ? 2 : 0;
         }

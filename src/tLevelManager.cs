@@ -57,10 +57,10 @@ public class tLevelManager : MonoBehaviour
 
         // A list in persistent data overrides the built-in one and switches level loading to
         // external files.
-        string packFileName = Application.persistentDataPath + "/Levels/_level_list.txt";
-        if (System.IO.File.Exists(packFileName))
+        string listFileName = Application.persistentDataPath + "/Levels/_level_list.txt";
+        if (System.IO.File.Exists(listFileName))
         {
-            listText = System.IO.File.ReadAllText(packFileName);
+            listText = System.IO.File.ReadAllText(listFileName);
             m_bExternalLevels = true;
         }
         else
@@ -76,15 +76,15 @@ public class tLevelManager : MonoBehaviour
         m_levels.Clear();
         for (int i = 0; i < lines.Length; ++i)
         {
-            string[] s1 = lines[i].Split(',');
+            string[] parts = lines[i].Split(',');
             // Lines without exactly one comma, such as blanks, are skipped; an unparsable
             // difficulty becomes 0.
-            if (s1.Length == 2)
+            if (parts.Length == 2)
             {
                 tLevel newLevel = new tLevel();
 
-                int.TryParse(s1[0], out newLevel.m_difficulty);
-                newLevel.m_fileName = s1[1];
+                int.TryParse(parts[0], out newLevel.m_difficulty);
+                newLevel.m_fileName = parts[1];
                 m_levels.Add(newLevel);
             }
         }
@@ -106,8 +106,8 @@ public class tLevelManager : MonoBehaviour
             bool bFailed = false;
             if (m_bExternalLevels)
             {
-                string packFileName = Application.persistentDataPath + "/Levels/" + m_levelName + ".txt";
-                text = System.IO.File.Exists(packFileName) ? System.IO.File.ReadAllText(packFileName) : null;
+                string levelFileName = Application.persistentDataPath + "/Levels/" + m_levelName + ".txt";
+                text = System.IO.File.Exists(levelFileName) ? System.IO.File.ReadAllText(levelFileName) : null;
                 bFailed = (text == null);
             } else
             {
@@ -146,9 +146,9 @@ public class tLevelManager : MonoBehaviour
     void UnpackLevel(string levelData, int packLevel, int difficulty)
     {
         string text = levelData.Replace("\r", string.Empty);
-        string text2 = text.Replace("\"", string.Empty);
+        string unquotedText = text.Replace("\"", string.Empty);
 
-        string[] lines = text2.Split('\n');
+        string[] lines = unquotedText.Split('\n');
 
         m_tiles.Clear();
 
@@ -175,23 +175,23 @@ public class tLevelManager : MonoBehaviour
             }
             else if (lines[i].StartsWith("GRIDX"))
             {
-                string s1 = lines[i].Replace("GRIDX=", string.Empty);
+                string value = lines[i].Replace("GRIDX=", string.Empty);
 
-                x = int.Parse(s1);
+                x = int.Parse(value);
                 found |= 1;
             }
             else if (lines[i].StartsWith("GRIDY"))
             {
-                string s1 = lines[i].Replace("GRIDY=", string.Empty);
+                string value = lines[i].Replace("GRIDY=", string.Empty);
 
-                y = int.Parse(s1);
+                y = int.Parse(value);
                 found |= 2;
             }
             else if (lines[i].StartsWith("LAYER"))
             {
-                string s1 = lines[i].Replace("LAYER=", string.Empty);
+                string value = lines[i].Replace("LAYER=", string.Empty);
 
-                z = int.Parse(s1);
+                z = int.Parse(value);
                 found |= 4;
             }
 
@@ -235,11 +235,11 @@ public class tLevelManager : MonoBehaviour
 
         tIVector3 origMins = new tIVector3(mins);
         tIVector3 origMaxs = new tIVector3(maxs);
-        bool bNotFound = false;
+        bool bDone = false;
         int tryCount = 0;
         // Trims the layout's bounds to clip squares wide and high, centred, and caps layers; if
         // fewer than minTiles remain, widens clip by one and retries, up to 11 tries.
-        while (!bNotFound)
+        while (!bDone)
         {
             mins = new tIVector3(origMins);
             maxs = new tIVector3(origMaxs);
@@ -286,19 +286,19 @@ public class tLevelManager : MonoBehaviour
                 }
             }
 
-            int argh = m_tiles.Count - removeTiles.Count;
-            if (argh < minTiles)
+            int tilesLeft = m_tiles.Count - removeTiles.Count;
+            if (tilesLeft < minTiles)
             {
                 clip += 1;
                 ++tryCount;
                 if (tryCount > 10)
                 {
-                    bNotFound = true;
+                    bDone = true;
                 }
             }
             else
             {
-                bNotFound = true;
+                bDone = true;
             }
         }
 
@@ -345,24 +345,24 @@ public class tLevelManager : MonoBehaviour
 
         level /= 20;   // zero based
 
-        int num = 0;
+        int minPairs = 0;
 
         switch (difficulty)
         {
             case 0:
-                num = LEVEL_1[level];
+                minPairs = LEVEL_1[level];
                 break;
             case 1:
-                num = LEVEL_2[level];
+                minPairs = LEVEL_2[level];
                 break;
             case 2:
-                num = LEVEL_3[level];
+                minPairs = LEVEL_3[level];
                 break;
             case 3:
-                num = LEVEL_4[level];
+                minPairs = LEVEL_4[level];
                 break;
         }
-        return num;
+        return minPairs;
     }
 
     int GetClipHoriz(int level, int difficulty)
@@ -374,24 +374,24 @@ public class tLevelManager : MonoBehaviour
 
         level /= 20;   // zero based
 
-        int num = 0;
+        int clip = 0;
 
         switch (difficulty)
         {
             case 0:
-                num = LEVEL_1[level];
+                clip = LEVEL_1[level];
                 break;
             case 1:
-                num = LEVEL_2[level];
+                clip = LEVEL_2[level];
                 break;
             case 2:
-                num = LEVEL_3[level];
+                clip = LEVEL_3[level];
                 break;
             case 3:
-                num = LEVEL_4[level];
+                clip = LEVEL_4[level];
                 break;
         }
-        return num;
+        return clip;
     }
 
     int GetClipToHeight(int level, int difficulty)
@@ -403,24 +403,24 @@ public class tLevelManager : MonoBehaviour
 
         level /= 20;   // zero based
 
-        int num = 0;
+        int maxLayer = 0;
 
         switch (difficulty)
         {
             case 0:
-                num = LEVEL_1[level];
+                maxLayer = LEVEL_1[level];
                 break;
             case 1:
-                num = LEVEL_2[level];
+                maxLayer = LEVEL_2[level];
                 break;
             case 2:
-                num = LEVEL_3[level];
+                maxLayer = LEVEL_3[level];
                 break;
             case 3:
-                num = LEVEL_4[level];
+                maxLayer = LEVEL_4[level];
                 break;
         }
-        return num;
+        return maxLayer;
     }
 
 }

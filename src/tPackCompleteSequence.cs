@@ -76,12 +76,12 @@ public class tPackCompleteSequence : MonoBehaviour
                 }
                 break;
             case eState.ShootCoinsUp:
-                float f = 0.04f;
+                float shootDelay = 0.04f;
                 for(int i=0; i<100; ++i)
                 {
                     // Each coin leaves 0.04 s after the previous one, so the last starts about 4 s
                     // in.
-                    m_coins[i].ShootUp(tTopPanel.Get().GetCoinPosition(), i * f);
+                    m_coins[i].ShootUp(tTopPanel.Get().GetCoinPosition(), i * shootDelay);
                 }
                 tSound.Get().PlaySFX(tSound.eSfx.FinishPack, tSound.ePriority.High);
                 m_state.SetMain((int)eState.WaitForCoins2);

@@ -84,7 +84,7 @@ public class tPackState
         {
             // Collisions step to the next unused level, wrapping, which keeps the order a
             // permutation.
-            int w = UnityEngine.Random.Range(0, numLevels);
+            int levelIndex = UnityEngine.Random.Range(0, numLevels);
 
             bool bFound = false;
             while (bFound == false)
@@ -93,7 +93,7 @@ public class tPackState
 
                 for (int j = 0; j < i; ++j)
                 {
-                    if (w == m_levelOrder[j])
+                    if (levelIndex == m_levelOrder[j])
                     {
                         unique = false;
                         break;
@@ -102,14 +102,14 @@ public class tPackState
 
                 if (unique == true)
                 {
-                    m_levelOrder[i] = w;
+                    m_levelOrder[i] = levelIndex;
                     bFound = true;
                 }
                 else
                 {
                     // move to next (wrap around)
-                    w++;
-                    w %= numLevels;
+                    levelIndex++;
+                    levelIndex %= numLevels;
                 }
             }
         }
@@ -144,17 +144,17 @@ public class tPackState
 
         packString += " \"Version\": \"" + m_version + "\",\n";
 
-        string packOrder = string.Empty;
+        string levelOrder = string.Empty;
         for (int j = 0; j < 100; ++j)
         {
-            packOrder += m_levelOrder[j].ToString();
+            levelOrder += m_levelOrder[j].ToString();
             if (j < 99)
             {
-                packOrder += ",";
+                levelOrder += ",";
             }
         }
 
-        packString += " \"LevelOrder\": \"" + packOrder + "\",\n";
+        packString += " \"LevelOrder\": \"" + levelOrder + "\",\n";
 
         packString += " \"InPlay\": \"" + (m_bPuzzleInPlay ? "1" : "0") + "\",\n";
 
@@ -213,9 +213,9 @@ public class tPackState
                         string inPlay = j["InPlay"];
                         if (inPlay != null)
                         {
-                            int int_inPlay = 0;
-                            int.TryParse(inPlay, out int_inPlay);
-                            m_bPuzzleInPlay = (int_inPlay > 0) ? true : false;
+                            int inPlayValue = 0;
+                            int.TryParse(inPlay, out inPlayValue);
+                            m_bPuzzleInPlay = (inPlayValue > 0) ? true : false;
                         }
 
                         string difficulty = j["Difficulty"];

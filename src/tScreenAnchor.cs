@@ -24,10 +24,10 @@ public class tScreenAnchor : MonoBehaviour
 
 	void Update () {
 		if ( m_bAnchorPos ) {
-			Camera go = Camera.main;
+			Camera cam = Camera.main;
 
-			if ( go != null ) {
-				CameraAspectScript cas = go.GetComponent<CameraAspectScript>();
+			if ( cam != null ) {
+				CameraAspectScript cas = cam.GetComponent<CameraAspectScript>();
 
 				if ( cas != null ) {
 					Vector3 vp = m_initialPos;

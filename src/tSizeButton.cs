@@ -98,11 +98,11 @@ public class tSizeButton : MonoBehaviour
 			}
 			
 			Vector3 diff = m_toPos - m_fromPos;
-			Vector3 testPos = m_fromPos + diff * t;
+			Vector3 newPos = m_fromPos + diff * t;
 			float angle = Mathf.PI * t;
 			// Arc height peaks at 2 units at the midpoint, since sin(pi*0.5)=1.
-			testPos.y += Mathf.Sin(angle) * 2.0f;
-			transform.localPosition = testPos;
+			newPos.y += Mathf.Sin(angle) * 2.0f;
+			transform.localPosition = newPos;
 			break;
 		}
 	}

@@ -113,8 +113,8 @@ public class tSplashScreenControl : MonoBehaviour
 
 			//Figure out where to go: tutorial or store
 			case 1:
-				// Tutorial stages 0..5 are unfinished; 6 marks the tutorial as done.
-				if (tPlayerGame.Get().PlayTutorial() && tPlayerGame.Get().GetTutorialStage() < 6)
+				// Stages before NoMoreMoves are the unfinished tutorial; NoMoreMoves marks it as done.
+				if (tPlayerGame.Get().PlayTutorial() && tPlayerGame.Get().GetTutorialStage() < (int)tTutorial.eStage.NoMoreMoves)
 				{
 					int packID = 236; 
 					tPlayer.Get().SetCurrentPack(packID);
@@ -128,7 +128,7 @@ public class tSplashScreenControl : MonoBehaviour
 						// If the tutorial pack fails to load, it is marked done so the player is
 						// not stuck and goes to the store.
 						tPlayerGame.Get().PlayTutorial(false);
-						tPlayerGame.Get().SetTutorialStage(6);
+						tPlayerGame.Get().SetTutorialStage((int)tTutorial.eStage.NoMoreMoves);
 						Application.LoadLevel("PackStore"); 
 					}
 				}

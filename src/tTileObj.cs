@@ -372,9 +372,9 @@ public class tTileObj : MonoBehaviour
 					m_state.SetMain((int)eState.Idle);
 				}
 
-				Vector3 disp2 = m_endPos - m_gridPos;
-				Vector3 pos3 = m_gridPos + (disp2 * shuffleOutTween);
-				transform.localPosition = pos3;
+				Vector3 shuffleOutDisp = m_endPos - m_gridPos;
+				Vector3 shuffleOutPos = m_gridPos + (shuffleOutDisp * shuffleOutTween);
+				transform.localPosition = shuffleOutPos;
 			break;
 
 
@@ -394,9 +394,9 @@ public class tTileObj : MonoBehaviour
 					m_state.SetMain((int)eState.Idle);
 				}
 
-				Vector3 disp3 = m_gridPos - m_endPos;
-				Vector3 pos4 = m_endPos + (disp3 * shuffleInTween);
-				transform.localPosition = pos4;
+				Vector3 shuffleInDisp = m_gridPos - m_endPos;
+				Vector3 shuffleInPos = m_endPos + (shuffleInDisp * shuffleInTween);
+				transform.localPosition = shuffleInPos;
 			break;
 
 
@@ -431,9 +431,9 @@ public class tTileObj : MonoBehaviour
 				col = new Color(faceRed, faceGreen, faceBlue, 1.0f);
 				m_faceObj.renderer.material.SetColor("_Color", col);
 
-				Vector3 disp9 = m_endPos - m_startPos;
-				Vector3 pos9 = m_startPos + (disp9 * tween);
-				transform.localPosition = pos9;
+				Vector3 shootDisp = m_endPos - m_startPos;
+				Vector3 shootPos = m_startPos + (shootDisp * tween);
+				transform.localPosition = shootPos;
 
 				float scaleDisp = m_endScale - m_startScale;
 				float scale = m_startScale + (scaleDisp * tween);
@@ -672,7 +672,7 @@ public class tTileObj : MonoBehaviour
 			
 			SetPic(picNum);
 		}
-		catch( Exception ex )
+		catch( Exception )
 		{
 
 		}

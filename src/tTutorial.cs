@@ -453,17 +453,17 @@ public class tTutorial : MonoBehaviour
 					m_fadeState.IncSub();
 				}
 
-				float tween1 = tUtils.Tween(m_fadeState.GetTime(), m_fadeInTime);
-				if(tween1 < 0.0f)
+				float fadeInTween = tUtils.Tween(m_fadeState.GetTime(), m_fadeInTime);
+				if(fadeInTween < 0.0f)
 				{
-					tween1 = 1.0f;
+					fadeInTween = 1.0f;
 					m_fadeState.SetMain((int)eFadeState.In);
 				}
 
 				// tween the alpha
-				Color displayCol1 = m_mask.renderer.material.GetColor("_Color");
-				displayCol1.a = tween1 * m_fullFade;
-				m_mask.renderer.material.SetColor("_Color", displayCol1);
+				Color fadeInCol = m_mask.renderer.material.GetColor("_Color");
+				fadeInCol.a = fadeInTween * m_fullFade;
+				m_mask.renderer.material.SetColor("_Color", fadeInCol);
 			break;
 
 			case eFadeState.In:
@@ -471,9 +471,9 @@ public class tTutorial : MonoBehaviour
 				{
 					case 0:
 						// tween the alpha
-						Color displayCol2 = m_mask.renderer.material.GetColor("_Color");
-						displayCol2.a = m_fullFade;
-						m_mask.renderer.material.SetColor("_Color", displayCol2);
+						Color displayCol = m_mask.renderer.material.GetColor("_Color");
+						displayCol.a = m_fullFade;
+						m_mask.renderer.material.SetColor("_Color", displayCol);
 
 						m_bFadeBusy = false;
 

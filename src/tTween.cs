@@ -164,11 +164,6 @@ public class tTween
 	/// </summary>
 	private float StoppingDistance(float vel)
 	{
-		float v = vel;
-		float a = m_deceleration;
-
-		float stoppingDist = -(v * v) / (1.0f * a);
-
-		return stoppingDist;
+		return -(vel * vel) / m_deceleration;
 	}
 }

@@ -169,7 +169,7 @@ public class tWinSequence : MonoBehaviour
 							Vector3 pos = new Vector3(x, y, -1.0f);
 							newCoin.transform.localPosition = pos;
 
-							newCoin.Appear(((float)i) * 0.1f, false);
+							newCoin.Appear(i * 0.1f, false);
 
 							m_coins[i] = newCoin;
 						}
@@ -180,17 +180,16 @@ public class tWinSequence : MonoBehaviour
 
 					case 1:
 					{
-						bool bBusy = true;
+						bool bAllDone = true;
 
 						for(int i=0; i<m_coins.Length; ++i)
 						{
-							// Despite its name, bBusy stays true unless some coin reports
-							// IsBusy(). The step advances only when no coin reports it.
+							// The step advances only when no coin reports IsBusy().
 							if(m_coins[i].IsBusy())
-								bBusy = false;
+								bAllDone = false;
 						}
 
-						if(bBusy)
+						if(bAllDone)
 						{
 							m_state.SetTime(0.0f);
 							m_state.IncSub();
@@ -218,15 +217,15 @@ public class tWinSequence : MonoBehaviour
 
 					case 4:
 					{
-						bool bBusy = true;
+						bool bAllDone = true;
 
 						for(int i=0; i<m_coins.Length; ++i)
 						{
 							if(m_coins[i].IsBusy())
-								bBusy = false;
+								bAllDone = false;
 						}
 
-						if(bBusy)
+						if(bAllDone)
 							m_state.IncSub();
 					}
 					break;

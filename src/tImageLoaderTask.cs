@@ -40,18 +40,18 @@ public class tImageLoaderTask
     public byte[][] m_pics = new byte[100][];
 
     private int m_picNum;
-    private tPackZip m_pz;
+    private tPackZip m_packZip;
 
     private object m_Handle = new object();
 
     void ThreadFunction()
     {
-        if (m_pz != null)
+        if (m_packZip != null)
         {
             for (int i = 0; i < 100; i++)
             {
-                string filename = m_pz.GetWord(i).GetImageFile();
-                m_pics[m_picNum] = m_pz.LoadFromZip(tPackZip.GetZipName(m_pz.GetPackID()), filename);
+                string filename = m_packZip.GetWord(i).GetImageFile();
+                m_pics[m_picNum] = m_packZip.LoadFromZip(tPackZip.GetZipName(m_packZip.GetPackID()), filename);
 
                 m_picNum++;
                 m_picNum %= 100;
@@ -61,9 +61,9 @@ public class tImageLoaderTask
 
     private bool m_bIsDone = false;
 
-    public void Start(tPackZip pz, int picNum)
+    public void Start(tPackZip packZip, int picNum)
     {
-        m_pz = pz;
+        m_packZip = packZip;
         m_picNum = picNum;
 
         m_Thread = new Thread(Run);

@@ -180,8 +180,7 @@ public class tPack
     {
         string saveIndex = index.ToString();
 
-        int saves = PreviewLabs.PlayerPrefs.GetInt("p" + saveIndex + "_Saves", 0);
-        m_saveCounter = saves;
+        m_saveCounter = PreviewLabs.PlayerPrefs.GetInt("p" + saveIndex + "_Saves", 0);
         m_level = PreviewLabs.PlayerPrefs.GetInt("p" + saveIndex + "_Level", 0);
         m_subLevel = PreviewLabs.PlayerPrefs.GetInt("p" + saveIndex + "_SubLevel", 0);
         string json = PreviewLabs.PlayerPrefs.GetString("p" + saveIndex + "_Json", string.Empty);

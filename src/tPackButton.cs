@@ -33,9 +33,9 @@ public class tPackButton : MonoBehaviour
             {
                 bool bExists = pack.GetZipExists();
                 // Packs whose zip is not on the device are drawn at half alpha.
-                float col = bExists ? 1.0f : 0.5f;
-                m_titleBarObj.renderer.material.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, col));
-                m_picObj.renderer.material.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, col));
+                float alpha = bExists ? 1.0f : 0.5f;
+                m_titleBarObj.renderer.material.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, alpha));
+                m_picObj.renderer.material.SetColor("_Color", new Color(1.0f, 1.0f, 1.0f, alpha));
             }
 
             Populate();

@@ -480,9 +480,7 @@ public class tPackManager : MonoBehaviour
     public bool InitPack(int packID)
     {
 		m_currentPackZip = new tPackZip();       
-        bool bResult = m_currentPackZip.Init(packID, true); 
-        
-        return bResult;
+        return m_currentPackZip.Init(packID, true); 
     }    
 
     string m_packsPath = null;
@@ -533,9 +531,9 @@ public class tPackManager : MonoBehaviour
             // never overwritten.
             if (System.IO.File.Exists(fName) == false)
             {
-                string name = m_defaultPacks[i].ToString();
-                TextAsset file = (TextAsset)Resources.Load("Packs/" + name);
-                string zipName = GetPacksPath() + "/" + name + ".zip";
+                string packName = m_defaultPacks[i].ToString();
+                TextAsset file = (TextAsset)Resources.Load("Packs/" + packName);
+                string zipName = GetPacksPath() + "/" + packName + ".zip";
                 System.IO.File.WriteAllBytes(zipName, file.bytes);
                 Resources.UnloadAsset(file);
             }

@@ -18,8 +18,7 @@ public class tPackWord
     
     public void Init(string name, string imageFile)
     {      
-        // 8 must match the language loop in tPackZip.InitFromJSON.
-        m_word = new string[8];
+        m_word = new string[(int)tLocalization.eAppLang.Max];
             
         m_word[0] = name;
         m_imageFile = imageFile;

@@ -5,7 +5,7 @@ public class tPackZip
 {
 	private int m_packID = 0;
 	private string m_title = null;
-    private Texture2D m_texure = null;
+    private Texture2D m_texture = null;
 	private int m_numWords = 0;
     private tPackWord[] m_words = null;
 
@@ -51,8 +51,8 @@ public class tPackZip
                 if (bFull)
                 {
                     data = LoadFromZip(fName, "pack@2x.png");
-                    m_texure = tUtils.NewTexture();
-                    m_texure.LoadImage(data);
+                    m_texture = tUtils.NewTexture();
+                    m_texture.LoadImage(data);
                 }
 
                 return true;
@@ -97,9 +97,9 @@ public class tPackZip
 
     public Texture2D GetTexture()
 	{
-        if (m_texure != null)
+        if (m_texture != null)
         {
-            return m_texure;
+            return m_texture;
         }
         else
         {
@@ -125,7 +125,7 @@ public class tPackZip
             packWord.Init(word, imageFile);
             // Languages without their own entry fall back to the base word, so every slot is
             // filled.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)tLocalization.eAppLang.Max; i++)
             {
                 string lang = tLocalization.Get().GetAppLangShort(i);
                 string langWord = (string)node[lang];

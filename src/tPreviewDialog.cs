@@ -138,11 +138,11 @@ public class tPreviewDialog : MonoBehaviour
 				float fraction = m_storeItem.GetDownloadFraction();
 				if( m_bPlayAdvert )
 				{
-					float mopub = m_adLoadTime/60f;
+					float adFraction = m_adLoadTime/60f;
 					// With an ad, the bar is the mean of download and ad loading. For example,
 					// download 0.5 with 30 s of ad loading gives (0.5 + 0.5) * 0.5 = 0.75, shown
 					// as "75%".
-					fraction = (fraction + mopub) * 0.5f;
+					fraction = (fraction + adFraction) * 0.5f;
 				}
 				m_percentText.SetString( ((int)(fraction*100f)).ToString() + "%" );
 				m_percentBar.transform.localScale = new Vector3(fraction,1f,1f);

@@ -31,9 +31,9 @@ public class tScrollList : MonoBehaviour
 	float		m_offset;
 	float		m_velocity;
 	/// <summary>
-	/// Despite the name this is the summed collider width along x of all items.
+	/// The summed collider width along x of all items.
 	/// </summary>
-	float		m_totalItemsHeight;
+	float		m_totalItemsWidth;
 	float		m_lastVel;
 
 	bool		m_bInited;
@@ -193,11 +193,11 @@ public class tScrollList : MonoBehaviour
 		}
 		tr.x += delta;
 
-		float rightLimit = ( m_rightPosLimit - m_totalItemsHeight );
+		float rightLimit = ( m_rightPosLimit - m_totalItemsWidth );
 		// A short list is kept wholly between the limits; a long list is stopped when its left
 		// edge passes the left limit or its right end passes the right limit, and velocity is
 		// killed there.
-		if ( m_totalItemsHeight < ( m_rightPosLimit - m_leftPosLimit ) ) {
+		if ( m_totalItemsWidth < ( m_rightPosLimit - m_leftPosLimit ) ) {
 			// Items list is shorter than limit gap.
 			if ( tr.x < m_leftPosLimit ) {
 				float diff = m_leftPosLimit - tr.x;
@@ -207,11 +207,11 @@ public class tScrollList : MonoBehaviour
 
 				tr.x = m_leftPosLimit;
 			}
-			else if ( tr.x > ( m_rightPosLimit - m_totalItemsHeight ) ) {
-				float diff2 = tr.x - ( m_rightPosLimit - m_totalItemsHeight );
-				m_offset -= diff2;
+			else if ( tr.x > ( m_rightPosLimit - m_totalItemsWidth ) ) {
+				float diff = tr.x - ( m_rightPosLimit - m_totalItemsWidth );
+				m_offset -= diff;
 
-				tr.x = m_rightPosLimit - m_totalItemsHeight;
+				tr.x = m_rightPosLimit - m_totalItemsWidth;
 			}
 		}
 		else {
@@ -289,15 +289,15 @@ public class tScrollList : MonoBehaviour
 			np = Vector3.zero;
 
 			float gap = m_rightPosLimit - m_leftPosLimit;
-			if ( m_totalItemsHeight < gap && bCentralize ) {
+			if ( m_totalItemsWidth < gap && bCentralize ) {
 				// Centres a short list: with 3 items of width 2, x is -3.
-				np.x = -( m_totalItemsHeight * 0.5f );
+				np.x = -( m_totalItemsWidth * 0.5f );
 			}
 			else {
 				np.x = m_leftPosLimit;
 			}
 		}
-		else if ( np.x < Mathf.Min( m_leftPosLimit, m_rightPosLimit - m_totalItemsHeight ) || np.x > m_rightPosLimit ) {
+		else if ( np.x < Mathf.Min( m_leftPosLimit, m_rightPosLimit - m_totalItemsWidth ) || np.x > m_rightPosLimit ) {
 			np.x = m_leftPosLimit;
 		}
 
@@ -353,7 +353,7 @@ public class tScrollList : MonoBehaviour
 	void BuildInitialList () {
 		float xp = 0.0f;
 
-		m_totalItemsHeight = 0.0f;
+		m_totalItemsWidth = 0.0f;
 		for ( int i=0; i<m_numListItems; ++i ) {
 			// The new object.
 			GameObject go = m_createItemCallback( i );
@@ -377,7 +377,7 @@ public class tScrollList : MonoBehaviour
 			// centres at 1, 3 and 5.5, total 7.
 			pos.x = xp + ( bc.size.x * 0.5f );										// +ve x is right.
 			xp += bc.size.x;														// Atm, we factor is actual geo size, not tSpriteOffset.
-			m_totalItemsHeight += bc.size.x;
+			m_totalItemsWidth += bc.size.x;
 			go.transform.localPosition = pos;
 		}
 	}
@@ -400,10 +400,10 @@ public class tScrollList : MonoBehaviour
 			nodeNum = m_numListItems - 1;
 		}
 
-		float yp = m_listItems[nodeNum].transform.localPosition.x;
+		float itemX = m_listItems[nodeNum].transform.localPosition.x;
 
 		Vector3 op = m_scrollObject.transform.localPosition;
-				op.x = -yp;
+				op.x = -itemX;
 		m_scrollObject.transform.localPosition = op;
 	}
 	#endregion

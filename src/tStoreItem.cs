@@ -160,10 +160,10 @@ public class tStoreItem: IComparable<tStoreItem>
 				}
 				if( retVal == 1 )
 				{
-					ParseFile file = po.Get<ParseFile>("packPreviewImage");
-					m_previewURL = file.Url.AbsoluteUri;
-					ParseFile file2 = po.Get<ParseFile>("packfile");
-					m_zipURL = file2.Url.AbsoluteUri;
+					ParseFile previewFile = po.Get<ParseFile>("packPreviewImage");
+					m_previewURL = previewFile.Url.AbsoluteUri;
+					ParseFile zipFile = po.Get<ParseFile>("packfile");
+					m_zipURL = zipFile.Url.AbsoluteUri;
 					// get the icon info, and the download running for it, from an existing pack if any
 					tStoreItem existingItem = tPackManager.Get().GetStoreItemFromID(m_packID);
 					if( existingItem != null )

@@ -509,9 +509,9 @@ public class tStoreScene : MonoBehaviour
 		// Normal "help info". Looks like a tutorial screen but not.
 		switch ( m_state.GetSub() ) {
 			case 0:
-				string t = tLocalization.Get().GetLocalizedString( "StoreHelpTitle" );
-				string d = tLocalization.Get().GetLocalizedString( "StoreHelpDesc" );
-				tMessageBox.Get().Open( tMessageBox.eType.Ok, t, d, true );
+				string title = tLocalization.Get().GetLocalizedString( "StoreHelpTitle" );
+				string message = tLocalization.Get().GetLocalizedString( "StoreHelpDesc" );
+				tMessageBox.Get().Open( tMessageBox.eType.Ok, title, message, true );
 
 				m_state.IncSub();
 				break;

@@ -48,7 +48,7 @@ public class tGameCenter : tSocialBase
 	{
 	}
 
-#endregion Update
+#endregion Public Methods
 
 	//-------------------------------------------------------------------------------------------------
 	void AuthenticateCallback(bool bSuccess)

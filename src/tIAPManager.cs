@@ -329,12 +329,12 @@ public class tIAPManager : MonoBehaviour
 
 	void MapSkus()
 	{
-		int num = GetNumSkus();
-		tLog.Log( tLog.eType.IAP, "Mapping " + num + " Skus" );
+		int numSkus = GetNumSkus();
+		tLog.Log( tLog.eType.IAP, "Mapping " + numSkus + " Skus" );
 
 		string prefix = tProjectSettings.Get().GetIapSkuPrefix();
 
-		for( int i = 0; i < num; i++ )
+		for( int i = 0; i < numSkus; i++ )
 		{			
 			string skuID = GetSku(i).m_skuID;
 			tLog.Log( tLog.eType.IAP, "Map " + i + ": " + skuID + " - " + prefix + "." + skuID );
@@ -359,13 +359,13 @@ public class tIAPManager : MonoBehaviour
 	
 	void QueryInventory()
 	{
-		int num = GetNumSkus();
+		int numSkus = GetNumSkus();
 		
-		tLog.Log( tLog.eType.IAP, "QueryInventory (" + num + ")" );
+		tLog.Log( tLog.eType.IAP, "QueryInventory (" + numSkus + ")" );
 
-		string[] skus = new string[ num ];
+		string[] skus = new string[ numSkus ];
 
-		for( int i = 0; i < num; i++ )
+		for( int i = 0; i < numSkus; i++ )
 		{
 			skus[i] = GetSku(i).m_skuID;
 			tLog.Log( tLog.eType.IAP, i + ": " + skus[i] );
@@ -412,21 +412,21 @@ public class tIAPManager : MonoBehaviour
 		
 			//Get Prices
 			List<OnePF.SkuDetails> skus = m_inventoryResponse.GetAllAvailableSkus();
-			int num = 0;
+			int numPriced = 0;
 			foreach( OnePF.SkuDetails sku in skus )
 			{
-				tIAPSku bSku = GetSkuFromID( sku.Sku );
-				if( bSku != null )
+				tIAPSku iapSku = GetSkuFromID( sku.Sku );
+				if( iapSku != null )
 				{				
-					bSku.m_storePrice = sku.Price;
-					bSku.m_storeCurrency = sku.CurrencyCode;
-					bSku.m_priceString = sku.Price;
+					iapSku.m_storePrice = sku.Price;
+					iapSku.m_storeCurrency = sku.CurrencyCode;
+					iapSku.m_priceString = sku.Price;
 					
-					num++;
+					numPriced++;
 				}				
 			}
 			
-			if( num > 0 )
+			if( numPriced > 0 )
 			{
 				m_state.SetMain( (int)eState.Idle );
 			}
@@ -455,27 +455,27 @@ public class tIAPManager : MonoBehaviour
 
 	public int GetNumDisplaySkus()
 	{
-		int num = 0;
+		int numDisplaySkus = 0;
 		for( int i = 0; i < GetNumSkus(); i++ )
 		{
 			if( m_skus[i].m_bShowOnMenu == true )
-				num++;
+				numDisplaySkus++;
 		}
 
-		return num;
+		return numDisplaySkus;
 	}
 
 	public int GetDisplaySkuIndex( int index )
 	{
-		int num = 0;
+		int displayIndex = 0;
 		for( int i = 0; i < GetNumSkus(); i++ )
 		{
 			if( m_skus[i].m_bShowOnMenu == true )
 			{
-				if( num == index )
+				if( displayIndex == index )
 					return i;
 
-				num++;
+				displayIndex++;
 			}
 		}
 

@@ -29,8 +29,7 @@ public class tIAPPanel : MonoBehaviour
 			m_descriptionText.transform.localPosition = pos;
 		}
 
-		string priceText = sku.m_priceString;
-		m_priceText.SetString( priceText );
+		m_priceText.SetString( sku.m_priceString );
 
 
 	}

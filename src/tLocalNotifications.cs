@@ -67,7 +67,7 @@ public class tLocalNotifications : MonoBehaviour
 
     public void CancelAllNotifications()
     {
-        tLog.Log((tLog.eType)4, "Cancel Scheduled Notifications");
+        tLog.Log(tLog.eType.Status, "Cancel Scheduled Notifications");
         NativeNotification.CancelAllScheduledNotifications();
     }
 
@@ -218,17 +218,17 @@ public class tLocalNotifications : MonoBehaviour
             if (m_numPiecesLeft > 0)
             {
                 int off = UnityEngine.Random.Range(0, 2);
-                string messageStr1 = tLocalization.Get().GetLocalizedString("NotifyMessage" + (off + 1).ToString());
+                string messageFormat = tLocalization.Get().GetLocalizedString("NotifyMessage" + (off + 1).ToString());
                 
-                messageStr = string.Format(messageStr1, m_numPiecesLeft.ToString(), m_currentWord.ToUpper());
+                messageStr = string.Format(messageFormat, m_numPiecesLeft.ToString(), m_currentWord.ToUpper());
             }
             else if (nextWordStr != null)
             {
                 int off = UnityEngine.Random.Range(0, 2);
 
-                string messageStr1 = tLocalization.Get().GetLocalizedString("NotifyMessage" + (off + 3).ToString());
+                string messageFormat = tLocalization.Get().GetLocalizedString("NotifyMessage" + (off + 3).ToString());
 
-                messageStr = string.Format(messageStr1, nextWordStr.ToUpper());
+                messageStr = string.Format(messageFormat, nextWordStr.ToUpper());
             }
         }
         else if (set == 1)
@@ -258,16 +258,16 @@ public class tLocalNotifications : MonoBehaviour
 
                         if (collectionPack.GetLevel() < 99)
                         {
-                            tPackZip packZip2 = new tPackZip();
-                            if (packZip2.Init(collectionPack.m_packID, false))
+                            tPackZip collectionPackZip = new tPackZip();
+                            if (collectionPackZip.Init(collectionPack.m_packID, false))
                             {
-                                string nextWordStr2 = packZip2.GetWordText(collectionPack.GetLevel());
+                                string collectionWordStr = collectionPackZip.GetWordText(collectionPack.GetLevel());
 
-                                string messageStr1 = tLocalization.Get().GetLocalizedString("NotifyMessage" + (9).ToString());
+                                string messageFormat = tLocalization.Get().GetLocalizedString("NotifyMessage9");
 
                                 tStoreItem item = tPackManager.Get().GetStoreItemFromID(collectionPack.m_packID);
 
-                                messageStr = string.Format(messageStr1, nextWordStr2, item.GetTitle());
+                                messageStr = string.Format(messageFormat, collectionWordStr, item.GetTitle());
                                 bFound = true;
                             }
                         }
@@ -287,21 +287,21 @@ public class tLocalNotifications : MonoBehaviour
                 // don't forget the word you want
                 int offset = UnityEngine.Random.Range(0, 4);
 
-                string messageStr1 = tLocalization.Get().GetLocalizedString("NotifyMessage" + (5 + offset).ToString());
+                string messageFormat = tLocalization.Get().GetLocalizedString("NotifyMessage" + (5 + offset).ToString());
 
                 switch (offset)
                 {
                     case 0:
                         if (nextPackStr != null)
-                            messageStr = string.Format(messageStr1, (100 - nextWordNum).ToString(), nextPackStr);
+                            messageStr = string.Format(messageFormat, (100 - nextWordNum).ToString(), nextPackStr);
                         break;
                     case 1:
                     case 2:
-                        messageStr = messageStr1;
+                        messageStr = messageFormat;
                         break;
                     case 3:
                         if (nextPackStr != null)
-                            messageStr = string.Format(messageStr1, nextPackStr);
+                            messageStr = string.Format(messageFormat, nextPackStr);
                         break;
                 }
             }

@@ -78,7 +78,7 @@ public class tMoPub : MonoBehaviour
 		switch ( (eAdState)m_interstitialState.GetMain() )
 		{
 		case eAdState.Init:
-			switch ( (int)m_interstitialState.GetSub() )
+			switch ( m_interstitialState.GetSub() )
 			{
 			case 0:
 				if ( tPlayer.Get().GetNoAds() == true )
@@ -411,11 +411,11 @@ public class tMoPub : MonoBehaviour
 			return true;
 		float dens	= dpi / 160.0f;
 	
-		float density = Screen.width / dens;
+		float width = Screen.width / dens;
 		float height = Screen.height / dens;	
-		Debug.Log( "isPhone: Density: " + dens + ", Width: " + density + ", Height: " + height );
+		Debug.Log( "isPhone: Density: " + dens + ", Width: " + width + ", Height: " + height );
 		
-		if ( density < 768.0f || height < 1024.0f )
+		if ( width < 768.0f || height < 1024.0f )
 			return true;	
 		
 		return false;
@@ -430,11 +430,11 @@ public class tMoPub : MonoBehaviour
 			return true;
 		float dens	= dpi / 160.0f;
 	
-		float density = Screen.width / dens;
+		float width = Screen.width / dens;
 		
-		Debug.Log( "isPhoneBanner:  Density: " + dens + ", Width: " + density );
+		Debug.Log( "isPhoneBanner:  Density: " + dens + ", Width: " + width );
 		
-		if ( density < 728.0f  )
+		if ( width < 728.0f  )
 			return true;	
 		
 		return false;

@@ -14,7 +14,7 @@ public class tPlayer : MonoBehaviour
     int m_score;
     bool m_bSfxOn;
     bool m_bNoAds;
-    int m_firstTimeInStore;
+    int m_firstTimeInStoreCount;
     List<tPack> m_packs = new List<tPack>();
     int m_currentPackID;
     DateTime m_storeItemsTimeStamp;
@@ -29,7 +29,7 @@ public class tPlayer : MonoBehaviour
     int m_saveCounter;
     bool m_bLoaded;
     bool m_bDownloadComplete;
-    IEnumerable<ParseObject> m_parseReceipt;
+    IEnumerable<ParseObject> m_parsePackResults;
     string m_socialID;
     string m_fakeID = "123456789012345";
     string m_fakeDeviceID;
@@ -43,8 +43,8 @@ public class tPlayer : MonoBehaviour
     Texture2D m_profilePic;
     string m_playerName;
     bool m_bSaveRequired;
-    bool m_bNewSession1;
-    bool m_bNewSession2;
+    bool m_bCountNewSession;
+    bool m_bTrackNewSession;
     tState m_state = new tState();
     int m_parseState;
 
@@ -103,7 +103,7 @@ public class tPlayer : MonoBehaviour
 
     public int FirstTimeInStore()
     {
-        return(m_firstTimeInStore);
+        return(m_firstTimeInStoreCount);
     }
 
     public int GetNumPacks()
@@ -224,9 +224,9 @@ public class tPlayer : MonoBehaviour
         return (m_bAllDownloadsShowVideo);
     }
 
-    public void NeverLowerLevel(bool bLower)
+    public void NeverLowerLevel(bool bNeverLower)
     {
-        m_bNeverLowerLevel = bLower;
+        m_bNeverLowerLevel = bNeverLower;
     }
 
     public bool NeverLowerLevel()
@@ -274,8 +274,8 @@ public class tPlayer : MonoBehaviour
                     GetConfig();
 
                     LoadLocal();
-                    m_bNewSession1 = true;
-                    m_bNewSession2 = true;
+                    m_bCountNewSession = true;
+                    m_bTrackNewSession = true;
 
                     if (m_loginMethod != tSocialManager.eSocialNetwork.None)
                     {
@@ -314,12 +314,12 @@ public class tPlayer : MonoBehaviour
                                         bRequestData = true;
 
                                         m_bDownloadComplete = false;
-                                        m_parseReceipt = null;
+                                        m_parsePackResults = null;
 
                                         var query = ParseObject.GetQuery("Pack").Limit(3000).WhereEqualTo("facebookId", GetSocialID()).OrderBy("updatedAt");
                                         query.FindAsync().ContinueWith(task =>
                                         {
-                                            m_parseReceipt = (task.IsFaulted || task.IsCanceled) ? null : task.Result;
+                                            m_parsePackResults = (task.IsFaulted || task.IsCanceled) ? null : task.Result;
                                             m_bDownloadComplete = true;
                                             return;
                                         });
@@ -342,12 +342,12 @@ public class tPlayer : MonoBehaviour
                             {
                                 if (m_bDownloadComplete)
                                 {
-                                    if (m_parseReceipt != null)
+                                    if (m_parsePackResults != null)
                                     {
                                         List<ParseObject> uniquePacks = new List<ParseObject>();
                                         List<ParseObject> duplicatePacks = new List<ParseObject>();
 
-                                        foreach (var item in m_parseReceipt)
+                                        foreach (var item in m_parsePackResults)
                                         {
                                             if (item.ContainsKey("packId"))
                                             {
@@ -372,16 +372,16 @@ public class tPlayer : MonoBehaviour
                                                 {
                                                     // we found a duplicate, because uniquePacks are sorted by last updated
                                                     // we are only interested in the latest, add this to the duplicate list
-                                                    var pack = uniquePacks[index];
+                                                    var olderPack = uniquePacks[index];
                                                     uniquePacks[index] = item;
-                                                    duplicatePacks.Add(pack);
+                                                    duplicatePacks.Add(olderPack);
                                                 }
 
                                                 tLog.Log(tLog.eType.Parse, "Player retrieved packID " + pID);
-                                                tPack pack2 = AddPack(pID, false);
-                                                if (pack2 != null)
+                                                tPack pack = AddPack(pID, false);
+                                                if (pack != null)
                                                 {
-                                                    pack2.InitFromParseData(item, m_bLevelForced);
+                                                    pack.InitFromParseData(item, m_bLevelForced);
                                                 }
                                             }
                                         }
@@ -439,17 +439,17 @@ public class tPlayer : MonoBehaviour
 		}
         UpdateParseLogin();
 
-        if (m_bNewSession1)
+        if (m_bCountNewSession)
         {
             tLog.Log(tLog.eType.Flurry, "Session++");
             m_sessionNumber++;
             PlayerPrefs.SetInt("SessionNumber", m_sessionNumber);
 
-            m_bNewSession1 = false;
+            m_bCountNewSession = false;
         }
 
         // wait until flurry is ready to go
-        if (m_bNewSession2 && tFlurry.Get() != null && tFlurry.Get().IsReady())
+        if (m_bTrackNewSession && tFlurry.Get() != null && tFlurry.Get().IsReady())
         {
             tLog.Log(tLog.eType.Flurry, "Session Tracking++");
             tFlurry.Get().NewSession(m_sessionNumber);
@@ -464,7 +464,7 @@ public class tPlayer : MonoBehaviour
                 tLog.Log(tLog.eType.Default, "Paused at: " + dt.ToString());
                 tLog.Log(tLog.eType.Default, "Paused days: " + m_pausedDays);
             }
-            m_bNewSession2 = false;
+            m_bTrackNewSession = false;
         }
 	}
 
@@ -740,7 +740,7 @@ public class tPlayer : MonoBehaviour
         SetCoins(m_startingCoins);
         m_score = 0;
         m_bSfxOn = true;
-        m_firstTimeInStore = 0;
+        m_firstTimeInStoreCount = 0;
         m_packs.Clear();
 
         // add default stuff
@@ -901,8 +901,8 @@ public class tPlayer : MonoBehaviour
 
     public void IncFirstTimeInStore()
     {
-        m_firstTimeInStore++;
-        PlayerPrefs.SetInt("FirstTimeInStoreCount", m_firstTimeInStore);
+        m_firstTimeInStoreCount++;
+        PlayerPrefs.SetInt("FirstTimeInStoreCount", m_firstTimeInStoreCount);
     }
 
     public void SetCoins(int coins)
@@ -1075,7 +1075,7 @@ public class tPlayer : MonoBehaviour
         m_score = PlayerPrefs.GetInt("Score", 0);
         m_bSfxOn = PlayerPrefs.GetInt("SfxOn", 1) > 0 ? true : false;
         m_bNoAds = PlayerPrefs.GetInt("NoAds", 0) > 0 ? true : false;
-        m_firstTimeInStore = PlayerPrefs.GetInt("FirstTimeInStoreCount", 0);
+        m_firstTimeInStoreCount = PlayerPrefs.GetInt("FirstTimeInStoreCount", 0);
         m_loginMethod = (tSocialManager.eSocialNetwork)PlayerPrefs.GetInt("LoginMethod", (int)tSocialManager.eSocialNetwork.None);
         m_currentPackID = PlayerPrefs.GetInt("CurrentPackID", m_currentPackID);
         m_pausedDays = PlayerPrefs.GetInt("PausedDays", m_pausedDays);
@@ -1189,8 +1189,8 @@ public class tPlayer : MonoBehaviour
             // if we have paused for over 5 minutes
             if ((DateTime.Now-m_sessionPausedTime).TotalSeconds > 300)
             {
-                m_bNewSession1 = true;
-                m_bNewSession2 = true;
+                m_bCountNewSession = true;
+                m_bTrackNewSession = true;
                 m_sessionStartTime = DateTime.Now;
 
                 if (tPlayerGame.Get() != null)

@@ -368,12 +368,12 @@ public class tPlayerGame : MonoBehaviour
 	{
 		try
 		{
-			string bleh = m_puzzleCoins[0].ToString() + "," +
+			string defaultPuzzleCoins = m_puzzleCoins[0].ToString() + "," +
 					m_puzzleCoins[1].ToString() + "," +
 					m_puzzleCoins[2].ToString() + "," +
 					m_puzzleCoins[3].ToString();
 
-			string puzStr = GetConfigString("PuzzleCoins", bleh);
+			string puzStr = GetConfigString("PuzzleCoins", defaultPuzzleCoins);
 			string[] parts = puzStr.Split(',');
 			// A malformed list, one without exactly four parts, is ignored. A part that fails
 			// TryParse sets that entry to 0.
@@ -440,24 +440,24 @@ public class tPlayerGame : MonoBehaviour
 		int oldCost = m_hintUndoPrice;
 		m_hintUndoPrice = GetConfigInt("HintUndoCost", m_hintUndoPrice);
 		// A price rise re-enables the "show again" prompt for that hint, so the player sees the
-		// new cost. Indices 0..2 follow eHint Undo, Shuffle, ShowMove.
+		// new cost.
 		if (m_hintUndoPrice > oldCost)
 		{
-			m_bShowHints[0] = true;
+			m_bShowHints[(int)eHint.Undo] = true;
 		}
 		
 		oldCost = m_hintShufflePrice;
 		m_hintShufflePrice = GetConfigInt("HintShuffleCost", m_hintShufflePrice);
 		if (m_hintShufflePrice > oldCost)
 		{
-			m_bShowHints[1] = true;
+			m_bShowHints[(int)eHint.Shuffle] = true;
 		}
 		
 		oldCost = m_hintShowMovePrice;
 		m_hintShowMovePrice = GetConfigInt("HintNextMoveCost", m_hintShowMovePrice);
 		if (m_hintShowMovePrice > oldCost)
 		{
-			m_bShowHints[2] = true;
+			m_bShowHints[(int)eHint.ShowMove] = true;
 		}
 		
 		m_bHintsShowAgain = GetConfigBool("HintsShowAgain", m_bHintsShowAgain);
@@ -507,8 +507,7 @@ public class tPlayerGame : MonoBehaviour
 		bool bNext = true;
 		while(bNext)
 		{
-			string config = null;
-			config = GetConfigString("IAP"+iapIndex.ToString(), null);
+			string config = GetConfigString("IAP"+iapIndex.ToString(), null);
 			bNext = config != null && config != string.Empty;
 			if (bNext)
 			{
@@ -530,8 +529,7 @@ public class tPlayerGame : MonoBehaviour
 					{
 						case "noads":
 						{
-							string noAds = tLocalization.Get().GetLocalizedString("No_Ads");
-							name = noAds;
+							name = tLocalization.Get().GetLocalizedString("No_Ads");
 							if (coins > 0)
 							{
 								name += " + " + coins.ToString();
@@ -596,11 +594,11 @@ public class tPlayerGame : MonoBehaviour
 
 	private int GetConfigInt(string ID, int defaultVal)
 	{
-		int num = 0;
+		int value = 0;
 		bool bGot = false;
 		try
 		{
-			bGot = m_config != null ? m_config.TryGetValue(ID, out num) : false;
+			bGot = m_config != null ? m_config.TryGetValue(ID, out value) : false;
 		}
 		catch (Exception e)
 		{
@@ -608,14 +606,14 @@ public class tPlayerGame : MonoBehaviour
 		}
 		if (bGot)
 		{
-			PlayerPrefs.SetInt(ID, num);
+			PlayerPrefs.SetInt(ID, value);
 		}
 		else
 		{
-			num = PlayerPrefs.GetInt(ID, defaultVal);
+			value = PlayerPrefs.GetInt(ID, defaultVal);
 		}
 
-		return num;
+		return value;
 	}
 	
 	private bool GetConfigBool(string ID, bool defaultVal)

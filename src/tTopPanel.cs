@@ -252,8 +252,8 @@ public class tTopPanel : MonoBehaviour
 								m_lastPackID = pack.m_packID;
 							}
 						}
-						int state = pack.GetLevel();
-						if( state != m_lastPackLevel )
+						int level = pack.GetLevel();
+						if( level != m_lastPackLevel )
 						{
 							// For a completed pack, m_lastPackLevel is not updated. The previous
 							// level text stays and the check repeats each frame.
@@ -261,9 +261,9 @@ public class tTopPanel : MonoBehaviour
 							{
 								string str = tLocalization.Get().GetLocalizedString("LevelNumber");
 								// Levels are shown 1-based, so level 0 displays as 1.
-								string result = string.Format(str, (state+1).ToString());
+								string result = string.Format(str, (level+1).ToString());
 								m_packPicNumObj.SetString(result);
-								m_lastPackLevel = state;
+								m_lastPackLevel = level;
 							}
 						}
 					}

@@ -100,8 +100,8 @@ public class tGameScreen : MonoBehaviour
 				tTopPanel.Get().Show(true);
 				tAdManager.Get().Trigger(tAdManager.eTrigger.BannerGame);
 				tPackState packState = tPlayerGame.Get().GetCurrentPackState();
-				// A puzzle left in play is resumed. The tutorial's first stage also goes straight into a
-				// puzzle, skipping difficulty selection.
+				// A puzzle left in play is resumed. The tutorial's first stage also goes straight
+				// into a puzzle, skipping difficulty selection.
 				if (packState.PuzzleInPlay() || tPlayerGame.Get().GetTutorialStage() == (int)tTutorial.eStage.LevelStarted)
 				{
 					tParseLogging.Log("Start GameScene Puzzle");
